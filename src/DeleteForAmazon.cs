@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DeleteForAmazon : MonoBehaviour 
+{
+	/// <summary>
+	/// Start is empty, so this component does nothing at runtime.
+	/// </summary>
+	void Start () 
+	{
+	}
+}

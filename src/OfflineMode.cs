@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class OfflineMode : MonoBehaviour 
+{
+	void OnEnable()
+	{
+		NetworkManagerTorrinex.Instance().EnterOfflineMode();
+	}
+}

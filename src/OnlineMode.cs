@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class OnlineMode : MonoBehaviour 
+{
+	void OnEnable()
+	{
+		NetworkManagerTorrinex.Instance().ExitOfflineMode();
+	}
+}

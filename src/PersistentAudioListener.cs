@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class PersistentAudioListener : MonoBehaviour 
+{
+	private static PersistentAudioListener pal;
+	
+	void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+		pal = this;
+	}
+	
+	public static void Move(Vector3 pos)
+	{
+		
+		if (pal == null) return;
+		
+		pal.transform.position = pos;
+		
+	}
+
+}
