@@ -329,7 +329,7 @@ public class AIPlayer : NetworkedPlayer {
 
 	void AIMovement()
 	{
-		if (!TutorialScreen.hasDoneTutorial && !TutorialManager.inTutorial)
+		if (!TutorialManager.hasDoneTutorial && !TutorialManager.inTutorial)
 			return;
 
 		float aimOffset = ((Mathf.PerlinNoise(0, Time.time * aimOffsetChangeSpeed) * 2) - 1) * maxAimOffset;
@@ -442,7 +442,7 @@ public class AIPlayer : NetworkedPlayer {
 	void AIMovement_NavAgentOnly()
 	{
 		// Bots stay idle until the tutorial is done, except while the tutorial itself is running.
-		if (!TutorialScreen.hasDoneTutorial && !TutorialManager.inTutorial)
+		if (!TutorialManager.hasDoneTutorial && !TutorialManager.inTutorial)
 			return;
 
 		// Perlin noise of roughly 0–1 is mapped to ±maxAimOffset degrees (±30 by default) and

@@ -1,5 +1,5 @@
 /// <summary>
-/// Members take implicit values 0 to 36 in declaration order. Appending keeps existing numbers, but
+/// Members take implicit values 0 to 44 in declaration order. Appending keeps existing numbers, but
 /// inserting or reordering shifts every later member's integer value.
 /// </summary>
 public enum GameSound
@@ -40,5 +40,13 @@ public enum GameSound
 	Gameplay_Needle_Hurt,
 	Menu_Forward,
 	Menu_Back,
-	Menu_Ratchet
+	Menu_Ratchet,
+	Footstep_Grass_Tick_Double,
+	Footstep_Grass_Tock_Double,
+	Footstep_Snow_Tick_Double,
+	Footstep_Snow_Tock_Double,
+	Footstep_Sand_Tick_Double,
+	Footstep_Sand_Tock_Double,
+	Footstep_Tick_Double,
+	Footstep_Tock_Double
 }

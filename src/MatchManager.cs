@@ -7,6 +7,8 @@ using UnityEngine.Analytics;
 
 public class MatchManager : Photon.PunBehaviour {
 
+	public enum MatchState { Lobby, AwaitPlayers, WARMUP, Play, EndPlay, PostPlay, LocalPostPlay }
+
 	private const float endMatchTime = 5f;
 	
 	private static Level levelToLoad;

@@ -209,7 +209,7 @@ public class MenuMatchOverMP : Menu
         if (curMatch != null)
         {
 
-            curMatch.ChangeMatchState(MatchManager.MatchState.WARMUP);
+            curMatch.ChangeMatchState((int)MatchManager.MatchState.WARMUP);
         }
     }
 }

@@ -164,7 +164,7 @@ public class MenuMatchOverSP : Menu
         {
             // The heart indicator is reset here before the warmup state starts the next round.
             UIManager.Instance().ResetHeartIndicator();
-            curMatch.ChangeMatchState(MatchManager.MatchState.WARMUP);
+            curMatch.ChangeMatchState((int)MatchManager.MatchState.WARMUP);
         }
     }
 }

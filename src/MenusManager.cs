@@ -23,6 +23,8 @@ public class MenusManager : MonoBehaviour
 
 	private void Start()
 	{
+		OpenMenu(MenuType.START);
+		InviteManager.gameHasLoaded = true;
 
 	}
 

@@ -3,6 +3,7 @@ using UnityEngine.SceneManagement;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using MatchState = MatchManager.MatchState;
 
 public class NetworkedPlayer : Photon.PunBehaviour
 {

@@ -11,7 +11,7 @@ public class ShareButton : MonoBehaviour
 	public void Share()
 	{
 		isSharing = true;
-		CaptureManager.Share(ShareType.GENERAL);
+		CaptureManager.Share(ShareType.MORE);
 		StartCoroutine(WaitThenSetNotSharing());
 	}
 

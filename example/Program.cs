@@ -1,0 +1,29 @@
+using System.Diagnostics;
+using System.Globalization;
+using System.Threading;
+using UnityEngine;
+
+/// <summary>
+/// Plays the engine's part: registers the scenes and prefabs, loads the first scene and runs frames
+/// at real-time pace for the seconds given as the first argument (none: until stopped). The engine
+/// writes its log to stdout.
+/// </summary>
+public static class Program
+{
+	public static void Main(string[] args)
+	{
+		float seconds = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : float.PositiveInfinity;
+		Scenes.RegisterAll();
+		Host.LoadScene(Scenes.First);
+		Stopwatch clock = Stopwatch.StartNew();
+		for (long frame = 1; frame * Host.DeltaTime <= seconds; frame++)
+		{
+			Host.Frame();
+			int wait = (int)(frame * Host.DeltaTime * 1000 - clock.ElapsedMilliseconds);
+			if (wait > 0)
+			{
+				Thread.Sleep(wait);
+			}
+		}
+	}
+}

@@ -1,0 +1,6 @@
+public enum Level
+{
+	Level1,
+	Level2,
+	Level3
+}

@@ -1,0 +1,5 @@
+public enum ScoreboardOp
+{
+	UpdateScores,
+	Remove
+}

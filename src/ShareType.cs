@@ -1,0 +1,6 @@
+public enum ShareType
+{
+	MORE,
+	FACEBOOK,
+	TWITTER
+}

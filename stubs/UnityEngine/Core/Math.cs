@@ -1,0 +1,440 @@
+// Stand-in for the engine's math types (UnityEngine Vector2/3, Quaternion, Mathf, Color, Rect, Bounds, Plane, Ray, AnimationCurve, Random).
+using System;
+
+namespace UnityEngine
+{
+	public struct Vector2
+	{
+		public float x, y;
+
+		public Vector2(float x, float y) { this.x = x; this.y = y; }
+
+		public static Vector2 zero { get { return new Vector2(0, 0); } }
+		public static Vector2 one { get { return new Vector2(1, 1); } }
+		public float sqrMagnitude { get { return x * x + y * y; } }
+		public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
+		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+
+		public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
+		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
+		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
+		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
+		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
+		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
+		public static Vector2 operator *(float d, Vector2 a) { return a * d; }
+		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
+		public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 1e-10f; }
+		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
+		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
+		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
+		public override bool Equals(object o) { return o is Vector2 v && x == v.x && y == v.y; }
+		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2; }
+		public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
+	}
+
+	public struct Vector3
+	{
+		public float x, y, z;
+
+		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+		public Vector3(float x, float y) : this(x, y, 0) { }
+
+		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
+		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
+		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
+		public static Vector3 down { get { return new Vector3(0, -1, 0); } }
+		public static Vector3 right { get { return new Vector3(1, 0, 0); } }
+		public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
+		public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
+		public static Vector3 back { get { return new Vector3(0, 0, -1); } }
+
+		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
+		public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
+		public Vector3 normalized { get { return Normalize(this); } }
+		public void Normalize() { this = Normalize(this); }
+		public void Set(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+
+		public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > 1e-5f ? v / m : zero; }
+		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
+		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
+		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
+		public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
+		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
+		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
+		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * Mathf.Clamp01(t); }
+		public static Vector3 Project(Vector3 v, Vector3 n) { float d = Dot(n, n); return d < 1e-10f ? zero : n * (Dot(v, n) / d); }
+		public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) { return v - Project(v, n); }
+
+		public static float Angle(Vector3 a, Vector3 b)
+		{
+			float d = (float)Math.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
+			return d < 1e-15f ? 0 : (float)Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg;
+		}
+
+		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta)
+		{
+			Vector3 d = target - current;
+			float m = d.magnitude;
+			return m <= maxDelta || m == 0 ? target : current + d / m * maxDelta;
+		}
+
+		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
+		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
+		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
+		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
+		public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).sqrMagnitude < 1e-10f; }
+		public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
+		public override bool Equals(object o) { return o is Vector3 v && x == v.x && y == v.y && z == v.z; }
+		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2; }
+		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z); }
+	}
+
+	public struct Quaternion
+	{
+		public float x, y, z, w;
+
+		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+		public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
+
+		public static Quaternion AngleAxis(float angle, Vector3 axis)
+		{
+			axis = axis.normalized;
+			double h = angle * Mathf.Deg2Rad * 0.5;
+			float s = (float)Math.Sin(h);
+			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
+		}
+
+		// Z, then X, then Y, as the engine applies Euler angles.
+		public static Quaternion Euler(float x, float y, float z) { return AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward); }
+		public static Quaternion Euler(Vector3 e) { return Euler(e.x, e.y, e.z); }
+
+		public Vector3 eulerAngles
+		{
+			get
+			{
+				Vector3 c0 = this * Vector3.right, c1 = this * Vector3.up, c2 = this * Vector3.forward;
+				float sx = -c2.y;
+				if (Math.Abs(sx) > 0.99999f)
+					return Wrap(new Vector3((float)Math.Asin(Mathf.Clamp(sx, -1, 1)), (float)Math.Atan2(-c0.z, c0.x), 0));
+				return Wrap(new Vector3((float)Math.Asin(sx), (float)Math.Atan2(c2.x, c2.z), (float)Math.Atan2(c0.y, c1.y)));
+			}
+			set { this = Euler(value); }
+		}
+
+		static Vector3 Wrap(Vector3 r) { return new Vector3(Mathf.Repeat(r.x * Mathf.Rad2Deg, 360), Mathf.Repeat(r.y * Mathf.Rad2Deg, 360), Mathf.Repeat(r.z * Mathf.Rad2Deg, 360)); }
+
+		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
+
+		public static Quaternion LookRotation(Vector3 forward, Vector3 up)
+		{
+			Vector3 f = forward.normalized;
+			if (f == Vector3.zero)
+				return identity;
+			Vector3 r = Vector3.Cross(up, f).normalized;
+			if (r == Vector3.zero)
+				r = Vector3.Cross(Math.Abs(f.y) < 0.9f ? Vector3.up : Vector3.forward, f).normalized;
+			Vector3 u = Vector3.Cross(f, r);
+			float tr = r.x + u.y + f.z;
+			Quaternion q;
+			if (tr > 0)
+			{
+				float s = (float)Math.Sqrt(tr + 1) * 2;
+				q = new Quaternion((u.z - f.y) / s, (f.x - r.z) / s, (r.y - u.x) / s, s / 4);
+			}
+			else if (r.x > u.y && r.x > f.z)
+			{
+				float s = (float)Math.Sqrt(1 + r.x - u.y - f.z) * 2;
+				q = new Quaternion(s / 4, (u.x + r.y) / s, (f.x + r.z) / s, (u.z - f.y) / s);
+			}
+			else if (u.y > f.z)
+			{
+				float s = (float)Math.Sqrt(1 + u.y - r.x - f.z) * 2;
+				q = new Quaternion((u.x + r.y) / s, s / 4, (f.y + u.z) / s, (f.x - r.z) / s);
+			}
+			else
+			{
+				float s = (float)Math.Sqrt(1 + f.z - r.x - u.y) * 2;
+				q = new Quaternion((f.x + r.z) / s, (f.y + u.z) / s, s / 4, (r.y - u.x) / s);
+			}
+			return Normalize(q);
+		}
+
+		public static Quaternion FromToRotation(Vector3 from, Vector3 to)
+		{
+			Vector3 axis = Vector3.Cross(from, to);
+			if (axis.sqrMagnitude < 1e-12f)
+				axis = Math.Abs(from.normalized.x) < 0.9f ? Vector3.Cross(from, Vector3.right) : Vector3.Cross(from, Vector3.up);
+			return AngleAxis(Vector3.Angle(from, to), axis);
+		}
+
+		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
+		public static float Angle(Quaternion a, Quaternion b) { return (float)Math.Acos(Math.Min(Math.Abs(Dot(a, b)), 1f)) * 2 * Mathf.Rad2Deg; }
+		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+
+		static Quaternion Normalize(Quaternion q)
+		{
+			float m = (float)Math.Sqrt(Dot(q, q));
+			return m < 1e-6f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
+		}
+
+		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			float s = Dot(a, b) < 0 ? -1 : 1;
+			return Normalize(new Quaternion(a.x + (s * b.x - a.x) * t, a.y + (s * b.y - a.y) * t, a.z + (s * b.z - a.z) * t, a.w + (s * b.w - a.w) * t));
+		}
+
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
+
+		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
+		{
+			float d = Dot(a, b);
+			if (d < 0)
+			{
+				d = -d;
+				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+			}
+			if (d > 0.9995f)
+				return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
+			double th = Math.Acos(d), sn = Math.Sin(th);
+			float ka = (float)(Math.Sin((1 - t) * th) / sn), kb = (float)(Math.Sin(t * th) / sn);
+			return new Quaternion(a.x * ka + b.x * kb, a.y * ka + b.y * kb, a.z * ka + b.z * kb, a.w * ka + b.w * kb);
+		}
+
+		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
+		{
+			float angle = Angle(from, to);
+			return angle == 0 ? to : SlerpUnclamped(from, to, Math.Min(1, maxDegreesDelta / angle));
+		}
+
+		public static Quaternion operator *(Quaternion a, Quaternion b)
+		{
+			return new Quaternion(a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x, a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+		}
+
+		public static Vector3 operator *(Quaternion q, Vector3 v)
+		{
+			Vector3 u = new Vector3(q.x, q.y, q.z);
+			Vector3 t = 2 * Vector3.Cross(u, v);
+			return v + q.w * t + Vector3.Cross(u, t);
+		}
+
+		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
+		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
+		public override bool Equals(object o) { return o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w; }
+		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2 ^ w.GetHashCode() >> 1; }
+		public override string ToString() { return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
+	}
+
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI, Epsilon = float.Epsilon;
+		public const float Infinity = float.PositiveInfinity, NegativeInfinity = float.NegativeInfinity;
+
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static int Abs(int i) { return Math.Abs(i); }
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
+		public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
+		public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
+		public static float Clamp01(float v) { return Clamp(v, 0, 1); }
+		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+		public static float Floor(float f) { return (float)Math.Floor(f); }
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+		public static float Round(float f) { return (float)Math.Round(f); }
+		public static int RoundToInt(float f) { return (int)Math.Round(f); }
+		public static float Sign(float f) { return f >= 0 ? 1 : -1; }
+		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0, length); }
+		public static bool Approximately(float a, float b) { return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1e-45f * 8); }
+
+		public static float MoveTowards(float current, float target, float maxDelta)
+		{
+			return Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
+		}
+
+		static int[] perm;
+
+		// Classic gradient noise on the integer lattice, scaled to about 0..1.
+		public static float PerlinNoise(float x, float y)
+		{
+			if (perm == null)
+			{
+				perm = new int[512];
+				int[] p = new int[256];
+				for (int i = 0; i < 256; i++)
+					p[i] = i;
+				System.Random r = new System.Random(1);
+				for (int i = 255; i > 0; i--)
+				{
+					int j = r.Next(i + 1), t = p[i];
+					p[i] = p[j];
+					p[j] = t;
+				}
+				for (int i = 0; i < 512; i++)
+					perm[i] = p[i & 255];
+			}
+			int xi = FloorToInt(x) & 255, yi = FloorToInt(y) & 255;
+			float xf = x - Floor(x), yf = y - Floor(y), u = Fade(xf), v = Fade(yf);
+			int aa = perm[perm[xi] + yi], ab = perm[perm[xi] + yi + 1], ba = perm[perm[xi + 1] + yi], bb = perm[perm[xi + 1] + yi + 1];
+			float n = LerpU(LerpU(Grad(aa, xf, yf), Grad(ba, xf - 1, yf), u), LerpU(Grad(ab, xf, yf - 1), Grad(bb, xf - 1, yf - 1), u), v);
+			return Clamp01(0.5f + n * 0.7071f);
+		}
+
+		static float Fade(float t) { return t * t * t * (t * (t * 6 - 15) + 10); }
+		static float LerpU(float a, float b, float t) { return a + (b - a) * t; }
+		static float Grad(int h, float x, float y) { return ((h & 1) == 0 ? x : -x) + ((h & 2) == 0 ? y : -y); }
+	}
+
+	public struct Color
+	{
+		public float r, g, b, a;
+
+		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+		public Color(float r, float g, float b) : this(r, g, b, 1) { }
+
+		public static Color white { get { return new Color(1, 1, 1); } }
+		public static Color black { get { return new Color(0, 0, 0); } }
+		public static Color red { get { return new Color(1, 0, 0); } }
+		public static Color green { get { return new Color(0, 1, 0); } }
+		public static Color blue { get { return new Color(0, 0, 1); } }
+		public static Color cyan { get { return new Color(0, 1, 1); } }
+		public static Color magenta { get { return new Color(1, 0, 1); } }
+		public static Color yellow { get { return new Color(1, 0.92f, 0.016f); } }
+		public static Color clear { get { return new Color(0, 0, 0, 0); } }
+
+		public static Color Lerp(Color x, Color y, float t)
+		{
+			t = Mathf.Clamp01(t);
+			return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
+		}
+
+		public static Color operator *(Color c, float d) { return new Color(c.r * d, c.g * d, c.b * d, c.a * d); }
+		public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
+		public static bool operator !=(Color x, Color y) { return !(x == y); }
+		public override bool Equals(object o) { return o is Color c && this == c; }
+		public override int GetHashCode() { return r.GetHashCode() ^ g.GetHashCode() << 2 ^ b.GetHashCode() >> 2 ^ a.GetHashCode() >> 1; }
+		public override string ToString() { return string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
+	}
+
+	public struct Rect
+	{
+		public float x, y, width, height;
+
+		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+	}
+
+	public struct Bounds
+	{
+		public Vector3 center, extents;
+
+		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
+
+		public Vector3 size { get { return extents * 2; } set { extents = value * 0.5f; } }
+		public Vector3 min { get { return center - extents; } }
+		public Vector3 max { get { return center + extents; } }
+
+		public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
+		public void Encapsulate(Bounds b) { SetMinMax(Vector3.Min(min, b.min), Vector3.Max(max, b.max)); }
+		public void SetMinMax(Vector3 lo, Vector3 hi) { extents = (hi - lo) * 0.5f; center = lo + extents; }
+		public bool Contains(Vector3 p) { return p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z; }
+
+		public bool Intersects(Bounds b)
+		{
+			return min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
+		}
+	}
+
+	public struct Ray
+	{
+		public Vector3 origin, direction;
+
+		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+
+		public Vector3 GetPoint(float distance) { return origin + direction * distance; }
+	}
+
+	public struct Plane
+	{
+		public Vector3 normal;
+		public float distance;
+
+		public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
+
+		public float GetDistanceToPoint(Vector3 p) { return Vector3.Dot(normal, p) + distance; }
+		public bool GetSide(Vector3 p) { return GetDistanceToPoint(p) > 0; }
+
+		public bool Raycast(Ray ray, out float enter)
+		{
+			float d = Vector3.Dot(ray.direction, normal), n = -Vector3.Dot(ray.origin, normal) - distance;
+			enter = Math.Abs(d) < 1e-6f ? 0 : n / d;
+			return Math.Abs(d) >= 1e-6f && enter > 0;
+		}
+	}
+
+	public struct Keyframe
+	{
+		public float time, value, inTangent, outTangent;
+
+		public Keyframe(float time, float value) : this(time, value, 0, 0) { }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+
+	[Serializable]
+	public class AnimationCurve
+	{
+		public Keyframe[] keys;
+
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
+
+		// Cubic Hermite between the two keys around t, clamped outside the first and last key.
+		public float Evaluate(float t)
+		{
+			if (keys.Length == 0)
+				return 0;
+			if (t <= keys[0].time)
+				return keys[0].value;
+			for (int i = 1; i < keys.Length; i++)
+			{
+				Keyframe a = keys[i - 1], b = keys[i];
+				if (t > b.time)
+					continue;
+				float dt = b.time - a.time, s = (t - a.time) / dt, s2 = s * s, s3 = s2 * s;
+				return (2 * s3 - 3 * s2 + 1) * a.value + (s3 - 2 * s2 + s) * dt * a.outTangent + (-2 * s3 + 3 * s2) * b.value + (s3 - s2) * dt * b.inTangent;
+			}
+			return keys[keys.Length - 1].value;
+		}
+	}
+
+	public static class Random
+	{
+		static System.Random rng = new System.Random();
+
+		public static void InitState(int seed) { rng = new System.Random(seed); }
+		public static float value { get { return rng.Next(0x1000001) / (float)0x1000000; } }
+		public static float Range(float min, float max) { return min + (max - min) * value; }
+		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
+
+		// Uniform over all rotations (Shoemake).
+		public static Quaternion rotation
+		{
+			get
+			{
+				double u = rng.NextDouble(), v = rng.NextDouble() * 2 * Math.PI, w = rng.NextDouble() * 2 * Math.PI;
+				double a = Math.Sqrt(1 - u), b = Math.Sqrt(u);
+				return new Quaternion((float)(a * Math.Sin(v)), (float)(a * Math.Cos(v)), (float)(b * Math.Sin(w)), (float)(b * Math.Cos(w)));
+			}
+		}
+	}
+}
