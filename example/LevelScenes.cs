@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using static LevelPrefabs;
@@ -6,7 +5,6 @@ using static LevelPrefabs;
 /// <summary>
 /// The match levels (one builder, the layout widening with the level): match manager, arena with
 /// spawn points, pickup spawns and a cover wall, cameras, the gameplay interface and touch input.
-/// Each root is built inactive and woken once the whole scene stands, as a loaded scene is.
 /// </summary>
 public static class LevelScenes
 {
@@ -24,84 +22,75 @@ public static class LevelScenes
 
 	static void Build(int level)
 	{
-		List<GameObject> roots = new List<GameObject>();
-		System.Func<string, GameObject> root = name =>
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			roots.Add(go);
-			return go;
-		};
+		Cameras();
+		Arena arena = BuildArena(Obj("Arena", null), 6f + 2f * level);
 
-		GameObject target = root("MainCameraTarget"), cam = Obj("Main Camera", target, 0f, 12f, -8f);
-		Add<FollowPlayer>(target);
-		cam.tag = "MainCamera";
-		cam.transform.rotation = Quaternion.Euler(55f, 0f, 0f);
-		Add<Camera>(cam);
-		Add<GameCamera>(cam);
-		GameObject uiCam = root("UICamera");
-		uiCam.tag = "UICamera";
-		Add<Camera>(uiCam, "orthographic", true);
-		Add<EasyTouch>(root("EasyTouch"));
-
-		Arena arena = BuildArena(root("Arena"), 6f + 2f * level);
-
-		GameObject ui = root("UIManager"), canvasObj = Obj("Canvas", ui, ui: true);
+		GameObject ui = Obj("UIManager", null), canvasObj = Ui("Canvas", ui);
 		Canvas canvas = Add<Canvas>(canvasObj);
 		Add<PhotonView>(ui, "viewIdField", 3);
 		UIManager uiManager = ui.AddComponent<UIManager>();
-		GameObject gameplay = Ui("GameplayUI", canvasObj), input = Ui("InputManager", canvasObj);
-		gameplay.SetActive(false);
+		GameObject gameplay = Ui("GameplayUI", canvasObj, false), input = InputControls(canvasObj, canvas), objective = Ui("ObjectiveMessage", canvasObj, false);
 		input.SetActive(false);
-		Add<InputManager>(input, "leftThumbImage", Image(input, "LeftThumb"), "leftOrigin", Image(input, "LeftOrigin"),
-			"rightThumbImage", Image(input, "RightThumb"), "rightOrigin", Image(input, "RightOrigin"), "uiCanvas", canvas);
 
-		GameObject hearts = Ui("Hearts", gameplay), scores = Ui("PlayerListScroll", gameplay), list = Ui("PlayerList", scores);
-		scores.SetActive(false);
+		GameObject hearts = Ui("Hearts", gameplay), scores = Ui("PlayerListScroll", gameplay, false), list = Ui("PlayerList", scores), entry = Ui("EntryProto", list, false);
+		GameObject[] places = new GameObject[4];
 		for (int i = 0; i < 5; i++)
 		{
-			Image(hearts, "Heart" + i);
+			Ui<Image>("Heart" + i, hearts);
+			if (i < places.Length)
+			{
+				places[i] = Ui("Place" + (i + 1), gameplay, false);
+			}
 		}
-		GameObject entry = Ui("EntryProto", list), invite = Ui("InviteEntry", list), objective = Ui("ObjectiveMessage", canvasObj);
-		entry.SetActive(false);
-		objective.SetActive(false);
-		Add<MatchInfoEntry>(entry, "visualTransform", Ui("Visual", entry).transform, "nameText", Text(entry, "Name"), "killsText", Text(entry, "Kills"),
-			"deathsText", Text(entry, "Deaths"), "aiText", Text(entry, "AI"), "pingText", Text(entry, "Ping"));
-		Add<PlayerList>(list, "entryProto", entry.GetComponent<MatchInfoEntry>(), "inviteEntry", invite, "populateOnEnable", true);
-
+		Add<PlayerList>(list, "inviteEntry", Ui("InviteEntry", list), "populateOnEnable", true, "entryProto", Add<MatchInfoEntry>(entry, "visualTransform", Ui("Visual", entry).transform,
+			"nameText", Ui<Text>("Name", entry), "killsText", Ui<Text>("Kills", entry), "deathsText", Ui<Text>("Deaths", entry), "aiText", Ui<Text>("AI", entry), "pingText", Ui<Text>("Ping", entry)));
+		MultiplayerParts.Invites(canvasObj, list.GetComponent<PlayerList>());
 		GameObject killReport = Template("KillReport"), join = Template("JoinReport"), leave = Template("LeaveReport");
-		Add<KillReport>(killReport, "killerName", Text(killReport, "Killer"), "killeeName", Text(killReport, "Killee"), "killIcon", Image(killReport, "Icon"));
-		Add<LeaveJoinReport>(join, "playerName", Text(join, "Name"));
-		Add<LeaveJoinReport>(leave, "playerName", Text(leave, "Name"));
-
-		GameObject[] places = new GameObject[4];
-		for (int i = 0; i < places.Length; i++)
-		{
-			places[i] = Ui("Place" + (i + 1), gameplay);
-		}
-		Set(uiManager, "gameplayUI", gameplay, "killReportProto", killReport.GetComponent<KillReport>(), "joinReportProto", join.GetComponent<LeaveJoinReport>(),
-			"leaveReportProto", leave.GetComponent<LeaveJoinReport>(), "playerListScroll", scores, "playerList", list.GetComponent<PlayerList>(),
-			"placeGraphics", places, "place4thText", Text(places[3], "Text"), "waitingForPlayersObj", Hidden("WaitingForPlayers", gameplay),
-			"killReportList", Ui("KillReports", gameplay), "connectionFailureObj", Hidden("ConnectionFailure", gameplay), "badPingObj", Hidden("BadPing", gameplay),
-			"spawningMessageObj", Ui("Spawning", gameplay), "objectiveMessage", Add<ObjectiveMessage>(objective, "text", Text(objective, "Text")),
-			"heartIndicators", hearts, "coinsText", Text(gameplay, "Coins"));
+		Set(uiManager, "gameplayUI", gameplay, "killReportProto", Add<KillReport>(killReport, "killerName", Ui<Text>("Killer", killReport), "killeeName", Ui<Text>("Killee", killReport), "killIcon", Ui<Image>("Icon", killReport)),
+			"joinReportProto", Add<LeaveJoinReport>(join, "playerName", Ui<Text>("Name", join)), "leaveReportProto", Add<LeaveJoinReport>(leave, "playerName", Ui<Text>("Name", leave)),
+			"playerListScroll", scores, "playerList", list.GetComponent<PlayerList>(), "placeGraphics", places, "place4thText", Ui<Text>("Text", places[3]),
+			"waitingForPlayersObj", Ui("WaitingForPlayers", gameplay, false), "killReportList", Ui("KillReports", gameplay), "connectionFailureObj", Ui("ConnectionFailure", gameplay, false),
+			"badPingObj", Ui("BadPing", gameplay, false), "spawningMessageObj", Ui("Spawning", gameplay), "objectiveMessage", Add<ObjectiveMessage>(objective, "text", Ui<Text>("Text", objective)),
+			"heartIndicators", hearts, "coinsText", Ui<Text>("Coins", gameplay));
 
 		GameObject special = Ui("SpecialButton", gameplay), inviteButton = Ui("InviteButton", gameplay), scoresButton = Ui("ScoresButton", gameplay);
-		Click(special, Add<SpecialButton>(special, "radialImage", Image(special, "Radial")), "OnPressed");
+		Click(special, Add<SpecialButton>(special, "radialImage", Ui<Image>("Radial", special)), "OnPressed");
 		Click(inviteButton, Add<InviteButton>(inviteButton), "OnClick");
-		Add<DestroyInOfflineMode>(inviteButton);
+		inviteButton.AddComponent<DestroyInOfflineMode>();
 		Click(scoresButton, Add<ScoresButton>(scoresButton, "scoresList", scores, "inputManager", input), "OnPressed");
 		Click(Ui("RespawnButton", gameplay), uiManager, "RespawnButtonClicked");
 		Click(Ui("EndGameButton", gameplay), uiManager, "EndGameButtonClicked");
 
-		GameObject match = root("MatchManager");
+		GameObject match = Obj("MatchManager", null);
 		Add<PhotonView>(match, "viewIdField", 1);
 		Add<MatchManager>(match, "arena", arena, "inputManager", input, "gameplayCanvas", gameplay);
+	}
 
-		foreach (GameObject go in roots)
-		{
-			go.SetActive(true);
-		}
+	/// <summary>
+	/// The camera the player's follower carries, the interface camera and the touch source.
+	/// </summary>
+	public static void Cameras()
+	{
+		GameObject target = Obj("MainCameraTarget", null), cam = Obj("Main Camera", target, 0f, 12f, -8f), uiCam = Obj("UICamera", null);
+		target.AddComponent<FollowPlayer>();
+		cam.tag = "MainCamera";
+		cam.transform.rotation = Quaternion.Euler(55f, 0f, 0f);
+		cam.AddComponent<Camera>();
+		cam.AddComponent<GameCamera>();
+		uiCam.tag = "UICamera";
+		Add<Camera>(uiCam, "orthographic", true);
+		Obj("EasyTouch", null).AddComponent<EasyTouch>();
+	}
+
+	/// <summary>
+	/// The twin sticks: the input manager with its thumb images on the canvas.
+	/// </summary>
+	public static GameObject InputControls(GameObject canvasObj, Canvas canvas)
+	{
+		GameObject input = Ui("InputManager", canvasObj);
+		Add<InputManager>(input, "leftThumbImage", Ui<Image>("LeftThumb", input), "leftOrigin", Ui<Image>("LeftOrigin", input),
+			"rightThumbImage", Ui<Image>("RightThumb", input), "rightOrigin", Ui<Image>("RightOrigin", input), "uiCanvas", canvas);
+		return input;
 	}
 
 	static Arena BuildArena(GameObject arena, float size)
@@ -116,48 +105,39 @@ public static class LevelScenes
 			GameObject s = Obj("SpawnPoint" + i, arena, at.x, 0f, at.z);
 			s.transform.rotation = Quaternion.LookRotation(-at);
 			Art("Marker", s);
-			spawns[i] = Add<SpawnPoint>(s, "spawnParticles", new[] { Add<ParticleSystem>(s) });
+			spawns[i] = Add<SpawnPoint>(s, "spawnParticles", new[] { s.AddComponent<ParticleSystem>() });
 		}
 		for (int i = 0; i < pickups.Length; i++)
 		{
 			pickups[i] = Add<PickupSpawn>(Obj("PickupSpawn" + i, arena, (i - 1) * size * 0.5f, 0f, -size * 0.5f),
-				"availablePickups", new object[] { new object[] { "pickup", coin, "weight", 1f } });
+				"availablePickups", Elements(typeof(PickupSpawn), "WeightedPickup", new[] { new object[] { "pickup", coin, "weight", 1f } }));
 		}
 		GameObject wall = Art("CoverWall", arena);
-		wall.transform.localPosition = new Vector3(0f, 0.5f, size * 0.4f);
+		wall.transform.localPosition = new Vector3(0f, 0.5f, size * 0.75f);
 		wall.layer = CoverLayer;
 		wall.tag = "Cover";
 		Add<BoxCollider>(wall, "size", new Vector3(4f, 2f, 0.5f));
 		return Add<Arena>(arena, "spawnPoints", spawns, "pickupSpawns", pickups);
 	}
 
-	static GameObject Ui(string name, GameObject parent)
+	public static GameObject Ui(string name, GameObject parent, bool active = true)
 	{
-		return Obj(name, parent, ui: true);
-	}
-
-	static GameObject Hidden(string name, GameObject parent)
-	{
-		GameObject go = Ui(name, parent);
-		go.SetActive(false);
+		GameObject go = Obj(name, parent, ui: true);
+		go.SetActive(active);
 		return go;
 	}
 
-	static Image Image(GameObject parent, string name)
+	public static T Ui<T>(string name, GameObject parent) where T : Component
 	{
-		return Ui(name, parent).AddComponent<Image>();
-	}
-
-	static Text Text(GameObject parent, string name)
-	{
-		return Ui(name, parent).AddComponent<Text>();
+		return Ui(name, parent).AddComponent<T>();
 	}
 
 	/// <summary>
-	/// Makes the object a button whose click calls target.method.
+	/// Makes the object a button (or adds to its button) whose click calls target.method(argument).
 	/// </summary>
-	static void Click(GameObject go, Object target, string method)
+	public static void Click(GameObject go, Object target, string method, object argument = null)
 	{
-		go.AddComponent<Button>().onClick.AddPersistentListener(target, method);
+		Button button = go.GetComponent<Button>() ?? go.AddComponent<Button>();
+		button.onClick.AddPersistentListener(target, method, argument);
 	}
 }

@@ -36,15 +36,6 @@ public static class MenuScene
 		Make<EventSystem>("EventSystem", null).gameObject.AddComponent<DragThreshholdSetter>().gameObject.AddComponent<DontDestroy>();
 		canvas = Make<Canvas>("Canvas", null).transform;
 
-		// Prompts: each starts active so its Awake registers it, then hides itself.
-		JoinFailPrompt joinFail = Make<JoinFailPrompt>("JoinFailPrompt", canvas);
-		Set(joinFail, "text", Make<Text>("JoinFailText", joinFail.transform));
-		Btn("JoinFailOk", joinFail.transform, joinFail.gameObject, "SetActive", false);
-		GameObject connecting = Make<ConnectingPrompt>("ConnectingPrompt", canvas).gameObject;
-		GameObject connectivity = Make<ConnectivityPrompt>("ConnectivityPrompt", canvas).gameObject;
-		Click(Set(Make<PhotonConnectButton>("ReconnectButton", connectivity.transform), "connectivityPrompt", connectivity, "connectingPrompt", connecting), "OnClick");
-		Btn("ConnectivityClose", connectivity.transform, connectivity, "SetActive", false);
-
 		Transform p;
 		MenuStart start = MenuOf<MenuStart>("MenuStart", MenuType.START, out p);
 		start.gameObject.AddComponent<Animation>();
@@ -110,7 +101,18 @@ public static class MenuScene
 		Levels(p, "SP", null, true);
 		Switch("SPBack", p, MenuType.START);
 
+		// The join menu is left open in the scene, so its prompts register (their Awake hides them) at
+		// launch; opening START closes it. Closing the menus for a match hides the prompts.
 		MenuJoin join = MenuOf<MenuJoin>("MenuJoin", MenuType.MP_JOIN, out p);
+		p.gameObject.SetActive(true);
+		JoinFailPrompt joinFail = Make<JoinFailPrompt>("JoinFailPrompt", p);
+		Set(joinFail, "text", Make<Text>("JoinFailText", joinFail.transform));
+		Btn("JoinFailOk", joinFail.transform, joinFail.gameObject, "SetActive", false);
+		GameObject connecting = Make<ConnectingPrompt>("ConnectingPrompt", p).gameObject;
+		GameObject connectivity = Make<ConnectivityPrompt>("ConnectivityPrompt", p).gameObject;
+		Click(Set(Make<PhotonConnectButton>("ReconnectButton", connectivity.transform), "connectivityPrompt", connectivity, "connectingPrompt", connecting), "OnClick");
+		Btn("ConnectivityClose", connectivity.transform, connectivity, "SetActive", false);
+
 		Set(p.gameObject.AddComponent<ServerMenu>(), "connectivityPrompt", connectivity);
 		ServerList list = Make<ServerList>("ServerList", p);
 		ServerListing row = Click(Make<ServerListing>("ListingProto", list.transform, false), "OnClick");
@@ -122,6 +124,7 @@ public static class MenuScene
 		cancel.SetActive(false);
 		Set(list, "prototypeListing", row, "scrollRect", list.gameObject.AddComponent<ScrollRect>(), "filterIcon", Obj("FilterIcon", p),
 			"cancelNameFilter", cancel, "filterField", filter);
+		Levels(p, "MP", list, false);
 		Btn("QuickMatchButton", p, list, "QuickMatch");
 		CreateGamePrompt create = Make<CreateGamePrompt>("CreateGamePrompt", p, false);
 		Transform c = create.transform;
@@ -144,11 +147,11 @@ public static class MenuScene
 		p.gameObject.AddComponent<OnlineMode>();
 		PlayerCount count = Make<PlayerCount>("PlayerCount", p);
 		Set(count, "text", count.gameObject.AddComponent<Text>());
-		Levels(p, "MP", list, false);
 		Switch("FindGameButton", p, MenuType.MP_JOIN);
 		Switch("MPBack", p, MenuType.START);
 
 		MenuMatchOverSP spOver = MatchOver<MenuMatchOverSP>("SP", MenuType.SP_MATCH_OVER);
+		Click(Make<ShareButton>("SPShareButton", spOver.menuObj.transform), "Share");
 		MenuMatchOverMP mpOver = MatchOver<MenuMatchOverMP>("MP", MenuType.MP_MATCH_OVER);
 		p = mpOver.menuObj.transform;
 		Set(mpOver, "placeText", Make<Text>("MPPlace", p), "rankImages", Objs("MPRank", p, 4));
@@ -241,6 +244,9 @@ public static class MenuScene
 		return objs;
 	}
 
+	// Building helpers, shared with the level scenes and prefabs. A child gets its parent before its
+	// components, so while a scene builds (or under a template) its Awake waits.
+
 	public static GameObject Obj(string name, Transform parent, bool active = true)
 	{
 		GameObject go = new GameObject(name, typeof(RectTransform));
@@ -254,7 +260,7 @@ public static class MenuScene
 		return Obj(name, parent, active).AddComponent<T>();
 	}
 
-	/// <summary>Sets serialized fields by name, as the inspector does: pairs of field name and value.</summary>
+	/// <summary>Sets fields by name at any access level, as the inspector does: name, value, name, value...</summary>
 	public static T Set<T>(T target, params object[] pairs)
 	{
 		for (int i = 0; i < pairs.Length; i += 2)

@@ -19,11 +19,25 @@ public static class Program
 		for (long frame = 1; frame * Host.DeltaTime <= seconds; frame++)
 		{
 			Host.Frame();
+			if (frame == 2)
+			{
+				ShowLaunch();
+			}
 			int wait = (int)(frame * Host.DeltaTime * 1000 - clock.ElapsedMilliseconds);
 			if (wait > 0)
 			{
 				Thread.Sleep(wait);
 			}
 		}
+	}
+
+	/// <summary>
+	/// What the launch left: the player settings it wrote and the menu it opened.
+	/// </summary>
+	private static void ShowLaunch()
+	{
+		UnityEngine.Debug.Log("Settings written: defaultBodyId=" + PlayerPrefs.GetString("defaultBodyId") + ", playerName=" + PlayerPrefs.GetString("playerName")
+			+ ", NumCoins=" + PlayerPrefs.GetInt("NumCoins") + ", gameLaunches=" + PlayerPrefs.GetInt("gameLaunches"));
+		UnityEngine.Debug.Log("Menu opened: " + MenusManager.Instance().GetCurMenuType());
 	}
 }

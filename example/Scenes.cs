@@ -11,8 +11,9 @@ public static class Scenes
 	public static void RegisterAll()
 	{
 		Host.RegisterScene(First, MenuScene.Build);
-		HeroPrefabs.Register();
 		Host.RegisterScene("Empty", () => { });
 		LevelScenes.Register();
+		TutorialScene.Register();
+		HeroPrefabs.Register();
 	}
 }

@@ -111,6 +111,7 @@ public class NeedleTracer : BulletTracer
     public override void Cast(bool doesHit)
     {
         this.doesHit = doesHit;
+        adjustedSpeed = speed;
         // Keeps the needle from colliding with its own shooter on launch; shooter must be set
         // before Cast.
         Physics.IgnoreCollision(GetComponent<Collider>(), shooter.GetComponent<Collider>());

@@ -57,6 +57,24 @@ public static class PhotonServer
 		});
 	}
 
+	/// <summary>Everyone leaves another player's room: it is gone from the server and the lobby's list.</summary>
+	public static void RemoveRoom(string name)
+	{
+		if (rooms.RemoveAll(r => r.name == name && r != PhotonNetwork.onlineRoom) > 0)
+			PhotonNetwork.Enqueue(PhotonNetwork.UpdateRoomList);
+	}
+
+	/// <summary>Another player's RPC to everyone in the room reaches this client's view of that id (next frame).</summary>
+	public static void ReceiveRPC(int viewID, string methodName, params object[] args)
+	{
+		PhotonNetwork.Enqueue(() =>
+		{
+			PhotonView view = PhotonView.Find(viewID);
+			if (view != null)
+				view.Execute(methodName, true, args);
+		});
+	}
+
 	/// <summary>The live connection drops: OnConnectionFail, OnLeftRoom when in a room, OnDisconnectedFromPhoton.</summary>
 	public static void FailConnection()
 	{

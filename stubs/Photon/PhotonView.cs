@@ -75,7 +75,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 		Execute(methodName, targetPlayer == PhotonNetwork.player, parameters);
 	}
 
-	private void Execute(string methodName, bool local, object[] args)
+	internal void Execute(string methodName, bool local, object[] args)
 	{
 		if (PhotonNetwork.room == null)
 		{

@@ -189,7 +189,7 @@ namespace UnityEngine
 			{
 				bool engine = t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
 				foreach (FieldInfo f in t.GetFields(All))
-					if (!f.IsInitOnly && !f.IsNotSerialized && (engine || f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType))
+					if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (engine || f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType))
 						f.SetValue(dst, Dup(f.GetValue(src), map, depth));
 			}
 		}

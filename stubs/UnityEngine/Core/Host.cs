@@ -87,17 +87,15 @@ namespace UnityEngine
 
 	public static class Resources
 	{
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+		public static Object Load(string path) { return Load<Object>(path); }
 
-		public static Object Load(string path, Type type)
+		public static T Load<T>(string path) where T : Object
 		{
-			Object[] found = Find(path, type, false);
-			return found.Length > 0 ? found[0] : null;
+			Object[] found = Find(path, typeof(T), false);
+			return found.Length > 0 ? (T)found[0] : null;
 		}
 
 		public static Object[] LoadAll(string path, Type type) { return Find(path, type, true); }
-		public static T[] LoadAll<T>(string path) where T : Object { return (T[])LoadAll(path, typeof(T)); }
 		public static void UnloadUnusedAssets() { }
 
 		static Object[] Find(string path, Type type, bool folder)
@@ -154,12 +152,6 @@ namespace UnityEngine
 		public static void DeleteKey(string key)
 		{
 			Values.Remove(key);
-			Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
 			Save();
 		}
 

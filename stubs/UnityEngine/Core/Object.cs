@@ -34,7 +34,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Destroy(obj, 0); }
 		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -99,6 +98,8 @@ namespace UnityEngine
 		public Transform transform { get { return tr; } }
 		public bool activeSelf { get { return self; } }
 		public bool activeInHierarchy { get { return self && !destroyed && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
+		// Active as a query sees it: a prefab template counts as active under its holder.
+		internal bool Shown { get { return self && !destroyed && (tr.parent == null || tr.parent.gameObject == Engine.holder || tr.parent.gameObject.Shown); } }
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public bool GetActive() { return activeInHierarchy; }
 
@@ -149,7 +150,7 @@ namespace UnityEngine
 
 		void Collect<T>(List<T> found, bool includeInactive)
 		{
-			if (!includeInactive && !activeInHierarchy)
+			if (!includeInactive && !Shown)
 				return;
 			foreach (Component c in comps)
 				if (c is T t)
@@ -163,7 +164,7 @@ namespace UnityEngine
 			for (Transform t = tr; t != null; t = t.parent)
 			{
 				T c = t.gameObject.GetComponent<T>();
-				if (c != null && t.gameObject.activeInHierarchy)
+				if (c != null && t.gameObject.Shown)
 					return c;
 			}
 			return default(T);
@@ -181,8 +182,6 @@ namespace UnityEngine
 			if (!got && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public static GameObject Find(string name)
 		{
@@ -213,13 +212,11 @@ namespace UnityEngine
 		internal virtual bool On { get { return true; } }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
-		public bool CompareTag(string t) { return go.tag == t; }
 	}
 
 	public class Behaviour : Component
@@ -259,27 +256,12 @@ namespace UnityEngine
 			return co;
 		}
 
-		public void StopCoroutine(Coroutine routine)
-		{
-			if (routine != null)
-				routine.done = true;
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine co in Engine.coroutines)
-				if (co.owner == this && co.stack.Count > 0 && co.stack.ToArray()[co.stack.Count - 1] == routine)
-					co.done = true;
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine co in Engine.coroutines)
 				if (ReferenceEquals(co.owner, this))
 					co.done = true;
 		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction
@@ -337,14 +319,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
-	{
-		public string name;
-	}
-
 	public static class SceneManager
 	{
-		public static Scene GetActiveScene() { return new Scene { name = Application.loadedLevelName }; }
 		public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
 	}
 }

@@ -32,8 +32,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 lossyScale { get { return up_ == null ? localScale : Vector3.Scale(up_.lossyScale, localScale); } }
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
@@ -103,16 +101,13 @@ namespace UnityEngine
 			return t;
 		}
 
-		public int GetSiblingIndex() { return up_ == null ? 0 : up_.children.IndexOf(this); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
-		public void SetSiblingIndex(int index)
+		public void SetAsLastSibling()
 		{
 			if (up_ == null)
 				return;
 			up_.children.Remove(this);
-			up_.children.Insert(Mathf.Clamp(index, 0, up_.children.Count), this);
+			up_.children.Add(this);
 		}
 
 		// Replaces this transform by a RectTransform in its place (AddComponent<RectTransform>).
@@ -133,9 +128,5 @@ namespace UnityEngine
 
 	public class RectTransform : Transform
 	{
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100, 100);
-
-		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
-		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
 	}
 }

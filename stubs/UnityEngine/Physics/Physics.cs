@@ -113,33 +113,19 @@ namespace UnityEngine
 
 		public Bounds bounds
 		{
-			get { return new Bounds(WorldCenter(), Extents() * 2f); }
-		}
-
-		public abstract Vector3 ClosestPoint(Vector3 position);
-
-		internal abstract Vector3 WorldCenter();
-
-		internal abstract Vector3 Extents();
-
-		// Entry distance t >= 0 of a sphere of the given radius (0: a ray) moving from o along unit d; a start inside misses.
-		internal abstract bool Sweep(Vector3 o, Vector3 d, float radius, out float t, out Vector3 point, out Vector3 normal);
-
-		internal bool Overlaps(Vector3 position, float radius)
-		{
-			return (ClosestPoint(position) - position).sqrMagnitude <= radius * radius;
-		}
-
-		internal bool Touches(Collider other)
-		{
-			SphereCollider s = other as SphereCollider;
-			if (s != null || (s = this as SphereCollider) != null)
+			get
 			{
-				return (s == other ? this : other).Overlaps(s.WorldCenter(), s.WorldRadius());
+				Shape s = Shape();
+				return new Bounds(s.center, s.extents * 2f);
 			}
-			Vector3 d = WorldCenter() - other.WorldCenter(), e = Extents() + other.Extents();
-			return Mathf.Abs(d.x) <= e.x && Mathf.Abs(d.y) <= e.y && Mathf.Abs(d.z) <= e.z;
 		}
+
+		public Vector3 ClosestPoint(Vector3 position)
+		{
+			return Shape().Closest(position);
+		}
+
+		internal abstract Shape Shape();
 	}
 
 	public class SphereCollider : Collider
@@ -147,39 +133,11 @@ namespace UnityEngine
 		public Vector3 center;
 		public float radius = 0.5f;
 
-		internal override Vector3 WorldCenter()
-		{
-			return transform.TransformPoint(center);
-		}
-
-		internal float WorldRadius()
+		internal override Shape Shape()
 		{
 			Vector3 s = transform.lossyScale;
-			return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-		}
-
-		internal override Vector3 Extents()
-		{
-			float r = WorldRadius();
-			return new Vector3(r, r, r);
-		}
-
-		public override Vector3 ClosestPoint(Vector3 position)
-		{
-			Vector3 c = WorldCenter(), d = position - c;
-			float r = WorldRadius();
-			return d.sqrMagnitude <= r * r ? position : c + d.normalized * r;
-		}
-
-		internal override bool Sweep(Vector3 o, Vector3 d, float radius, out float t, out Vector3 point, out Vector3 normal)
-		{
-			Vector3 c = WorldCenter(), oc = o - c;
-			float r = WorldRadius(), rr = r + radius;
-			float b = Vector3.Dot(oc, d), cc = oc.sqrMagnitude - rr * rr, disc = b * b - cc;
-			t = -b - Mathf.Sqrt(Mathf.Max(disc, 0f));
-			normal = (o + d * t - c) / rr;
-			point = c + normal * r;
-			return cc > 0f && disc >= 0f && t >= 0f;
+			float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
+			return new Shape(this, transform.TransformPoint(center), new Vector3(r, r, r), r);
 		}
 	}
 
@@ -191,30 +149,75 @@ namespace UnityEngine
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
 
-		internal override Vector3 WorldCenter()
+		internal override Shape Shape()
 		{
-			return transform.TransformPoint(center);
+			Quaternion q = transform.rotation;
+			Vector3 h = Vector3.Scale(size, transform.lossyScale) * 0.5f;
+			h = new Vector3(Mathf.Abs(h.x), Mathf.Abs(h.y), Mathf.Abs(h.z));
+			float xx = q.x * q.x, yy = q.y * q.y, zz = q.z * q.z, xy = q.x * q.y, xz = q.x * q.z, yz = q.y * q.z, wx = q.w * q.x, wy = q.w * q.y, wz = q.w * q.z;
+			Vector3 e = new Vector3(Mathf.Abs(1 - 2 * (yy + zz)) * h.x + Mathf.Abs(2 * (xy - wz)) * h.y + Mathf.Abs(2 * (xz + wy)) * h.z,
+				Mathf.Abs(2 * (xy + wz)) * h.x + Mathf.Abs(1 - 2 * (xx + zz)) * h.y + Mathf.Abs(2 * (yz - wx)) * h.z,
+				Mathf.Abs(2 * (xz - wy)) * h.x + Mathf.Abs(2 * (yz + wx)) * h.y + Mathf.Abs(1 - 2 * (xx + yy)) * h.z);
+			return new Shape(this, transform.TransformPoint(center), e, -1f);
+		}
+	}
+
+	// A collider's world placement: a sphere (radius >= 0) or an axis-aligned box (radius < 0) of the given half extents.
+	internal struct Shape
+	{
+		public Collider collider;
+		public bool body;
+		public Vector3 center;
+		public Vector3 extents;
+		public float radius;
+
+		public Shape(Collider collider, Vector3 center, Vector3 extents, float radius)
+		{
+			this.collider = collider;
+			this.center = center;
+			this.extents = extents;
+			this.radius = radius;
+			body = false;
 		}
 
-		internal override Vector3 Extents()
+		public Vector3 Closest(Vector3 p)
 		{
-			Vector3 s = transform.lossyScale * 0.5f;
-			Vector3 x = transform.right * (size.x * s.x), y = transform.up * (size.y * s.y), z = transform.forward * (size.z * s.z);
-			return new Vector3(Mathf.Abs(x.x) + Mathf.Abs(y.x) + Mathf.Abs(z.x), Mathf.Abs(x.y) + Mathf.Abs(y.y) + Mathf.Abs(z.y),
-				Mathf.Abs(x.z) + Mathf.Abs(y.z) + Mathf.Abs(z.z));
+			Vector3 d = p - center;
+			if (radius >= 0f)
+			{
+				return d.sqrMagnitude <= radius * radius ? p : center + d.normalized * radius;
+			}
+			return center + new Vector3(Mathf.Clamp(d.x, -extents.x, extents.x), Mathf.Clamp(d.y, -extents.y, extents.y), Mathf.Clamp(d.z, -extents.z, extents.z));
 		}
 
-		public override Vector3 ClosestPoint(Vector3 position)
+		public bool Overlaps(Vector3 p, float r)
 		{
-			Vector3 c = WorldCenter(), e = Extents();
-			return new Vector3(Mathf.Clamp(position.x, c.x - e.x, c.x + e.x), Mathf.Clamp(position.y, c.y - e.y, c.y + e.y),
-				Mathf.Clamp(position.z, c.z - e.z, c.z + e.z));
+			return (Closest(p) - p).sqrMagnitude <= r * r;
 		}
 
-		internal override bool Sweep(Vector3 o, Vector3 d, float radius, out float t, out Vector3 point, out Vector3 normal)
+		public bool Touches(Shape o)
 		{
-			Vector3 c = WorldCenter(), e = Extents() + new Vector3(radius, radius, radius);
-			float[] oa = { o.x - c.x, o.y - c.y, o.z - c.z }, da = { d.x, d.y, d.z }, ea = { e.x, e.y, e.z };
+			Vector3 d = center - o.center;
+			if (Mathf.Abs(d.x) > extents.x + o.extents.x || Mathf.Abs(d.y) > extents.y + o.extents.y || Mathf.Abs(d.z) > extents.z + o.extents.z)
+			{
+				return false;
+			}
+			return radius >= 0f ? o.Overlaps(center, radius) : o.radius < 0f || Overlaps(o.center, o.radius);
+		}
+
+		// Entry distance t >= 0 of a sphere of radius r (0: a ray) moving from o along unit d; a start inside misses.
+		public bool Sweep(Vector3 o, Vector3 d, float r, out float t, out Vector3 point, out Vector3 normal)
+		{
+			if (radius >= 0f)
+			{
+				Vector3 oc = o - center;
+				float rr = radius + r, b = Vector3.Dot(oc, d), cc = oc.sqrMagnitude - rr * rr, disc = b * b - cc;
+				t = -b - Mathf.Sqrt(Mathf.Max(disc, 0f));
+				normal = (o + d * t - center) / rr;
+				point = center + normal * radius;
+				return cc > 0f && disc >= 0f && t >= 0f;
+			}
+			float[] oa = { o.x - center.x, o.y - center.y, o.z - center.z }, da = { d.x, d.y, d.z }, ea = { extents.x + r, extents.y + r, extents.z + r };
 			float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
 			int axis = -1;
 			t = 0f;
@@ -251,7 +254,7 @@ namespace UnityEngine
 			float[] n = new float[3];
 			n[axis] = da[axis] > 0f ? -1f : 1f;
 			normal = new Vector3(n[0], n[1], n[2]);
-			point = ClosestPoint(o + d * t);
+			point = Closest(o + d * t);
 			return true;
 		}
 	}
@@ -310,9 +313,9 @@ namespace UnityEngine
 			return list;
 		}
 
-		private static List<Collider> Query(int layerMask)
+		private static List<Shape> Query(int layerMask)
 		{
-			return Live<Collider>().FindAll(c => (layerMask & (1 << c.gameObject.layer)) != 0);
+			return Live<Collider>().FindAll(c => (layerMask & (1 << c.gameObject.layer)) != 0).ConvertAll(c => c.Shape());
 		}
 
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
@@ -349,10 +352,10 @@ namespace UnityEngine
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();
 			Vector3 d = direction.normalized;
-			foreach (Collider c in Query(layerMask))
+			foreach (Shape c in Query(layerMask))
 			{
 				RaycastHit h = new RaycastHit();
-				h.collider = c;
+				h.collider = c.collider;
 				if (radius > 0f && c.Overlaps(origin, radius))
 				{
 					h.normal = -d;
@@ -368,7 +371,7 @@ namespace UnityEngine
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
 		{
-			return Query(layerMask).FindAll(c => c.Overlaps(position, radius)).ToArray();
+			return Query(layerMask).FindAll(c => c.Overlaps(position, radius)).ConvertAll(c => c.collider).ToArray();
 		}
 
 		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)
@@ -396,16 +399,25 @@ namespace UnityEngine
 				agent.Tick(dt);
 			}
 			ignored.RemoveWhere(p => p.Item1 == null || p.Item2 == null);
-			List<Collider> all = Live<Collider>();
+			List<Shape> all = Query(AllLayers);
+			for (int i = 0; i < all.Count; i++)
+			{
+				Shape s = all[i];
+				s.body = s.collider.attachedRigidbody != null;
+				all[i] = s;
+			}
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
 			List<(Collider, Collider)> entered = new List<(Collider, Collider)>();
 			for (int i = 0; i < all.Count; i++)
 			{
 				for (int j = i + 1; j < all.Count; j++)
 				{
-					Collider a = all[i], b = all[j];
-					(Collider, Collider) p = Pair(a, b);
-					if ((a.attachedRigidbody == null && b.attachedRigidbody == null) || ignored.Contains(p) || !a.Touches(b))
+					if ((!all[i].body && !all[j].body) || !all[i].Touches(all[j]))
+					{
+						continue;
+					}
+					(Collider, Collider) p = Pair(all[i].collider, all[j].collider);
+					if (ignored.Contains(p))
 					{
 						continue;
 					}
