@@ -18,9 +18,10 @@ public static class HeroPrefabs
 		hit.AddComponent<ParticleSystem>();
 		Set(hit.AddComponent<DestroyAfter>(), "pooled", true, "after", 0.5f);
 		BulletTracer bullet = Tracer<BulletTracer>("BulletTracer", 40f, hit), needle = Tracer<NeedleTracer>("NeedleTracer", 15f, hit), homing = Tracer<HomingTracer>("HomingTracer", 12f, hit);
+		// Every standard shot is a plain bullet: only those hit the tutorial's holograms.
 		Hero(0, "Eagle", "Rapid fire", Color.blue, Shot(bullet, 0.5f, 1, 6f),
-			new Special { specialType = FireEffect.SpecialType.STANDARD, tracers = new[] { bullet }, period = 0.1f, numProjectiles = 1, spreadAngle = 10f, duration = 3f, cooldown = 10f });
-		Hero(1, "Hoopla", "Draining needles", Color.green, Shot(needle, 0.4f, 1, 8f),
+			new Special { specialType = FireEffect.SpecialType.STANDARD, tracers = new[] { needle }, period = 0.1f, numProjectiles = 1, spreadAngle = 10f, duration = 3f, cooldown = 10f });
+		Hero(1, "Hoopla", "Draining shots", Color.green, Shot(bullet, 0.4f, 1, 8f),
 			new Special { specialType = FireEffect.SpecialType.DRAIN_FABFEM, lastingEffectType = FireEffect.LastingEffectType.BUNNY, tracers = new[] { bullet }, period = 0.3f, numProjectiles = 1, duration = 4f, cooldown = 12f });
 		Hero(2, "Super Dad", "Spinning barrage", Color.red, Shot(bullet, 0.6f, 3, 20f),
 			new Special { specialType = FireEffect.SpecialType.AREA_PROJECTILES, tracers = new[] { homing }, numProjectiles = 24, spreadAngle = 360f, stagger = 0.02f, cooldown = 8f });

@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The prefabs of the level scenes: the player and the bot, the coin pickup, gibs and effects (the
-/// tracers come with the heroes); and the building helpers the example's builders share. Art is blank placeholders: a
-/// renderer, particles, a sound source.
+/// tracers come with the heroes); and the building helpers the example's builders share. Art is
+/// blank placeholders: a renderer, particles, a sound source.
 /// </summary>
 public static class LevelPrefabs
 {

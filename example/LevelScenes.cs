@@ -64,6 +64,7 @@ public static class LevelScenes
 		GameObject match = Obj("MatchManager", null);
 		Add<PhotonView>(match, "viewIdField", 1);
 		Add<MatchManager>(match, "arena", arena, "inputManager", input, "gameplayCanvas", gameplay);
+		LevelProps.Build(level, 6f + 2f * level, gameplay);
 	}
 
 	/// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -28,20 +27,25 @@ public class MultiplayerTests : IDisposable
 		return Find(name).GetComponent<Text>().text;
 	}
 
-	private static Room AddRoom(string name, Level level, bool isPrivate = false, int players = 1, byte max = 4, bool visible = true)
+	private static void AddRoom(string name, Level level, bool isPrivate = false, int players = 1, byte max = 4, bool visible = true)
 	{
 		Hashtable props = new Hashtable();
 		props["level"] = (int)level;
 		props["private"] = isPrivate;
 		props["kills"] = 8;
-		Room room = PhotonServer.AddRoom(name, new RoomOptions { maxPlayers = max, isVisible = visible, customRoomProperties = props, customRoomPropertiesForLobby = new[] { "level", "private", "kills" } }, players);
+		PhotonServer.AddRoom(name, new RoomOptions { maxPlayers = max, isVisible = visible, customRoomProperties = props, customRoomPropertiesForLobby = new[] { "level", "private", "kills" } }, players);
 		Host.Frame();
-		return room;
 	}
 
 	private static string[] Rows()
 	{
 		return ServerList.Instance().GetComponentsInChildren<ServerListing>().Select(l => l.ServerName()).OrderBy(n => n).ToArray();
+	}
+
+	private static void ClickRow(string room)
+	{
+		ServerList.Instance().GetComponentsInChildren<ServerListing>().First(l => l.ServerName() == room).GetComponent<Button>().onClick.Invoke();
+		Host.Frame();
 	}
 
 	private static void OpenServerList(Level level)
@@ -136,7 +140,7 @@ public class MultiplayerTests : IDisposable
 		OpenServerList(Level.Level1);
 		Assert.Equal(new[] { "Alpha", "Brave" }, Rows());
 		ServerListing brave = ServerList.Instance().GetComponentsInChildren<ServerListing>().First(l => l.ServerName() == "Brave");
-		Assert.Equal(new[] { "Brave", "2/4", "8" }, brave.GetComponentsInChildren<Text>().Select(t => t.text).Take(3).ToArray());
+		Assert.Equal(new[] { "Brave", "2/4", "8" }, brave.GetComponentsInChildren<Text>().Select(t => t.text).ToArray());
 		Click("MPLevel2");
 		Assert.Equal(new[] { "Elsewhere" }, Rows());
 	}
@@ -223,7 +227,7 @@ public class MultiplayerTests : IDisposable
 		Launch();
 		AddRoom("Alpha", Level.Level3, players: 2);
 		OpenServerList(Level.Level3);
-		Click("ListingProto(Clone)");
+		ClickRow("Alpha");
 		RunUntilPlaying();
 		Assert.Equal("level_temple", Application.loadedLevelName);
 		Assert.Equal(3, PhotonNetwork.room.playerCount);
@@ -238,8 +242,8 @@ public class MultiplayerTests : IDisposable
 		AddRoom("Gone", Level.Level1);
 		OpenServerList(Level.Level1);
 		PhotonServer.RemoveRoom("Gone");
-		ServerList.Instance().GetComponentsInChildren<ServerListing>().First(l => l.ServerName() == "Gone").OnClick();
-		Host.Frames(4);
+		ClickRow("Gone");
+		Host.Frames(3);
 		Assert.Equal("Empty", Application.loadedLevelName);
 		Assert.True(Shown("JoinFailPrompt"));
 		Assert.Equal("There was a problem joining the game:\nGame does not exist", Text("JoinFailText"));

@@ -3,18 +3,25 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using Effect = FireEffect.LastingEffectType;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// Jobs 8, 16, 18, 19 and 20: a single-player match against the bots, entered from the first scene
 /// through the single-player level select, and the rules it rests on.
 /// </summary>
-public class SinglePlayerTests
+public class SinglePlayerTests : IDisposable
 {
 	static NetworkedPlayer Me { get { return NetworkedPlayer.myPlayer; } }
-	static AIPlayer Bot { get { return UnityEngine.Object.FindObjectOfType<AIPlayer>(); } }
+	static AIPlayer Bot { get { return Object.FindObjectOfType<AIPlayer>(); } }
 	static MatchManager Match { get { return MatchManager.Instance(); } }
 	static ScoreboardEntry Score { get { return Match.ScoresList().Find(e => e.player == PhotonNetwork.player); } }
 	static int Coins { get { return PlayerPrefs.GetInt("NumCoins"); } }
+
+	public void Dispose()
+	{
+		Input.ResetInputAxes();
+		TestHost.AssertNoExceptions();
+	}
 
 	/// <summary>
 	/// Launches the game, opens the single-player level select and clicks the first level; the bots
@@ -95,6 +102,15 @@ public class SinglePlayerTests
 		Touch(0, TouchPhase.Moved, toX, toY);
 	}
 
+	/// <summary>
+	/// A drag on the right half toward the bot: aims at it and fires.
+	/// </summary>
+	static void AimAtBot()
+	{
+		Vector3 aim = (Bot.transform.position - Me.transform.position).normalized * 0.2f;
+		Drag(0.75f, 0.5f, 0.75f + aim.x, 0.5f + aim.z);
+	}
+
 	static float Walk(KeyCode key, float seconds)
 	{
 		Vector3 from = Me.transform.position;
@@ -132,7 +148,7 @@ public class SinglePlayerTests
 		Assert.True(TestHost.Find("GameplayUI").activeInHierarchy);
 		Assert.Equal("Kill the enemy AI!", TestHost.Find("ObjectiveMessage").GetComponentInChildren<UnityEngine.UI.Text>().text);
 		Assert.Equal(5, Hearts());
-		Assert.Contains(UnityEngine.Object.FindObjectsOfType<SpawnPoint>(), s => (s.transform.position - Me.transform.position).magnitude < 0.01f);
+		Assert.Contains(Object.FindObjectsOfType<SpawnPoint>(), s => (s.transform.position - Me.transform.position).magnitude < 0.01f);
 
 		Kill(Bot, Me);
 		Assert.Equal(1, Score.aiKills);
@@ -153,10 +169,10 @@ public class SinglePlayerTests
 		Kill(Bot, Me);
 		Loses5Hearts();
 		Assert.Equal("12", Text("SPtotalCoinsText"));
+		// The doubling button waits in the reward-video panel, hidden while no video can be shown.
 		before = Coins;
 		TestHost.Find("SPDoubleCoins").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 		Assert.Equal(before + 24, Coins);
-		TestHost.AssertNoExceptions();
 	}
 
 	[Fact]
@@ -172,23 +188,36 @@ public class SinglePlayerTests
 	}
 
 	[Fact]
-	public void KillingBotsCountsAiKillsAndTheSixthAddsABot()
+	public void KillingBotsCountsAiKillsTheSixthAddsABotAndASpawnTelefrags()
 	{
 		Play();
 		for (int kill = 1; kill <= 6; kill++)
 		{
-			Assert.Single(UnityEngine.Object.FindObjectsOfType<AIPlayer>());
+			Assert.Single(Object.FindObjectsOfType<AIPlayer>());
 			Assert.True(Until(() => Bot.isAlive, 3f));
+			int gibs = Object.FindObjectsOfType<PlayerGibs>().Length;
 			Hit(Bot, Me, 1f);
 			Assert.False(Bot.isAlive);
-			Assert.Single(UnityEngine.Object.FindObjectsOfType<PlayerGibs>());
+			Assert.Equal(gibs + 1, Object.FindObjectsOfType<PlayerGibs>().Length);
 			Host.Frame();
 			Assert.Equal(kill, Score.aiKills);
 			Assert.Equal(0, Score.playerKills);
 			Assert.Equal("AI", TestHost.Find("KillReports").GetComponentInChildren<KillReport>().GetComponentsInChildren<UnityEngine.UI.Text>()[1].text);
 		}
-		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<AIPlayer>().Length);
+		Assert.Equal(2, Object.FindObjectsOfType<AIPlayer>().Length);
+
+		// The bots stand still: the player only dies when a bot respawns on the player's spot.
+		AIPlayer bot = Bot;
+		Assert.True(Until(() =>
+		{
+			if (bot.isAlive && Me.isAlive)
+			{
+				Hit(bot, Me, 1f);
+			}
+			return !Me.isAlive;
+		}, 60f));
 		Assert.Equal(5, Hearts());
+		Assert.Equal(0, Score.deaths);
 	}
 
 	[Fact]
@@ -237,7 +266,7 @@ public class SinglePlayerTests
 		Host.RunSeconds(0.5f);
 		Assert.True(fire.IsPlaying());
 		Assert.True(Vector3.Angle(Me.GetBody().bodyPivot.forward, Vector3.right) < 5f);
-		Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<BulletTracer>());
+		Assert.NotEmpty(Object.FindObjectsOfType<BulletTracer>());
 		Touch(0, TouchPhase.Ended, 0.95f, 0.5f);
 		Assert.False(fire.IsPlaying());
 
@@ -252,8 +281,10 @@ public class SinglePlayerTests
 		Host.Frame();
 		Input.SetKey(KeyCode.X, false);
 		Assert.True(anim.GetBool("specialActive"));
-		Host.RunSeconds(3.1f);
-		Assert.False(anim.GetBool("specialActive"));
+		AimAtBot();
+		Assert.True(Until(() => Bot.health < 1f, 2f));
+		Touch(0, TouchPhase.Ended, 0.5f, 0.5f);
+		Assert.True(Until(() => !anim.GetBool("specialActive"), 3f));
 		Input.SetKey(KeyCode.Z, true);
 		Host.Frame();
 		Input.SetKey(KeyCode.Z, false);
@@ -322,8 +353,7 @@ public class SinglePlayerTests
 		}
 
 		Play("hoopla");
-		Vector3 aim = (Bot.transform.position - Me.transform.position).normalized * 0.2f;
-		Drag(0.75f, 0.5f, 0.75f + aim.x, 0.5f + aim.z);
+		AimAtBot();
 		Assert.True(Until(() => Bot.health < 1f, 3f));
 		Hit(Me, Bot, 0.5f);
 		TestHost.Click("SpecialButton");
@@ -350,7 +380,7 @@ public class SinglePlayerTests
 	public void Job20ACoinPickupAddsACoinAndANewOneSpawns()
 	{
 		Play();
-		Pickup coin = UnityEngine.Object.FindObjectOfType<Pickup>();
+		Pickup coin = Object.FindObjectOfType<Pickup>();
 		int before = Coins;
 		KeyCode[] keys = { KeyCode.D, KeyCode.A, KeyCode.W, KeyCode.S };
 		Assert.True(Until(() =>
@@ -363,11 +393,10 @@ public class SinglePlayerTests
 			}
 			return Coins > before;
 		}, 10f));
-		Input.ResetInputAxes();
 		Assert.Equal(before + 1, Coins);
 		Assert.Equal(Coins.ToString(), Text("Coins"));
-		Assert.True(Until(() => UnityEngine.Object.FindObjectOfType<Pickup>() != null, 1f));
+		Assert.True(Until(() => Object.FindObjectOfType<Pickup>() != null, 1f));
 		Assert.False(coin);
-		Assert.Single(UnityEngine.Object.FindObjectsOfType<Pickup>());
+		Assert.Single(Object.FindObjectsOfType<Pickup>());
 	}
 }

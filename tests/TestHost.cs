@@ -45,7 +45,7 @@ public static class TestHost
 		PhotonServer.Reset();
 		AudioListener.volume = 1f;
 		MenusManager.lastMenu = MenuType.COUNT;
-		TutorialManager.hasDoneTutorial = false;
+		TutorialManager.hasDoneTutorial = TutorialManager.inTutorial = false;
 		InviteManager.gameHasLoaded = false;
 		Scenes.RegisterAll();
 		Host.LoadScene(Scenes.First);

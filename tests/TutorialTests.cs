@@ -31,7 +31,7 @@ public class TutorialTests : IDisposable
 	}
 
 	/// <summary>Runs frames until the condition holds, failing after the given game seconds.</summary>
-	private static void Until(Func<bool> done, float seconds, string what)
+	internal static void Until(Func<bool> done, float seconds, string what)
 	{
 		for (int f = 0; !done(); f++)
 		{
@@ -41,7 +41,7 @@ public class TutorialTests : IDisposable
 	}
 
 	/// <summary>Holds the move keys toward a point (W/S along z, A/D along x); none when there.</summary>
-	private static void Steer(Vector3 to)
+	internal static void Steer(Vector3 to)
 	{
 		Vector3 d = to - Me.transform.position;
 		Input.SetKey(KeyCode.W, d.z > 0.3f);
@@ -68,9 +68,12 @@ public class TutorialTests : IDisposable
 		Until(() =>
 		{
 			Component t = targets().FirstOrDefault();
-			if (t != null)
+			Vector3 d = t == null ? Vector3.zero : t.transform.position - Me.transform.position;
+			// Steps back from a target that comes too close to aim at.
+			Steer(Me.transform.position - (t != null && d.magnitude < 2f ? d + Vector3.right : Vector3.zero));
+			if (d != Vector3.zero)
 			{
-				Vector3 d = (t.transform.position - Me.transform.position).normalized;
+				d.Normalize();
 				Input.SetTouches(new Touch { fingerId = 1, position = stick + new Vector2(d.x * Screen.width, d.z * Screen.height) * 0.1f, phase = TouchPhase.Moved });
 			}
 			return t == null;
@@ -134,8 +137,10 @@ public class TutorialTests : IDisposable
 		Dismiss("Prompt2");
 		Until(() => UnityEngine.Object.FindObjectsOfType<HologramEnemy>().Length == 3, 3f, "holograms");
 		ShootDown(UnityEngine.Object.FindObjectsOfType<HologramEnemy>, 20f, "holograms");
+		Assert.True(Exists("HologramEffect(Clone)"));
 
 		Dismiss("Prompt3");
+		Assert.False(Exists("HologramEffect(Clone)"));
 		Assert.True(Shown("SpecialButtonBG"));
 		Host.RunSeconds(2f);
 		Assert.False(Shown("Prompt4"));
