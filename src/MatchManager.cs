@@ -444,7 +444,7 @@ public class MatchManager : Photon.PunBehaviour {
 		if ((int)matchState == state)
 			return;
 		//Can't go back to AwaitPlayers state when we end a match offline
-		if (matchState == MatchState.LocalPostPlay && state != (int)MatchState.AwaitPlayers)
+		if (matchState == MatchState.LocalPostPlay && state == (int)MatchState.AwaitPlayers)
 			return;
 		
 		matchState = (MatchState)state;

@@ -244,6 +244,8 @@ public class SinglePlayerTests : IDisposable
 		Assert.True(ShareButton.isSharing);
 		Host.RunSeconds(5f);
 		Assert.False(ShareButton.isSharing);
+		TestHost.Click("SPPlayAgain");
+		Assert.True(Until(() => Match.matchState == MatchManager.MatchState.Play && Me.isAlive, 5f));
 	}
 
 	[Fact]
