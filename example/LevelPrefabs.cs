@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using static MenuScene;
 
 /// <summary>
 /// The prefabs of the level scenes: the player and the bot, the coin pickup, gibs and effects (the
@@ -134,23 +135,6 @@ public static class LevelPrefabs
 	public static T Add<T>(GameObject go, params object[] fields) where T : Component
 	{
 		return Set(go.AddComponent<T>(), fields);
-	}
-
-	/// <summary>
-	/// Sets fields by name at any access level, as the inspector does: name, value, name, value...
-	/// </summary>
-	public static T Set<T>(T target, params object[] fields)
-	{
-		for (int i = 0; i < fields.Length; i += 2)
-		{
-			FieldInfo f = null;
-			for (Type t = target.GetType(); f == null; t = t.BaseType)
-			{
-				f = t.GetField((string)fields[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			}
-			f.SetValue(target, fields[i + 1]);
-		}
-		return target;
 	}
 
 	/// <summary>

@@ -46,7 +46,7 @@ public static class LevelScenes
 			"nameText", Ui<Text>("Name", entry), "killsText", Ui<Text>("Kills", entry), "deathsText", Ui<Text>("Deaths", entry), "aiText", Ui<Text>("AI", entry), "pingText", Ui<Text>("Ping", entry)));
 		MultiplayerParts.Invites(canvasObj, list.GetComponent<PlayerList>());
 		GameObject killReport = Template("KillReport"), join = Template("JoinReport"), leave = Template("LeaveReport");
-		Set(uiManager, "gameplayUI", gameplay, "killReportProto", Add<KillReport>(killReport, "killerName", Ui<Text>("Killer", killReport), "killeeName", Ui<Text>("Killee", killReport), "killIcon", Ui<Image>("Icon", killReport)),
+		MenuScene.Set(uiManager, "gameplayUI", gameplay, "killReportProto", Add<KillReport>(killReport, "killerName", Ui<Text>("Killer", killReport), "killeeName", Ui<Text>("Killee", killReport), "killIcon", Ui<Image>("Icon", killReport)),
 			"joinReportProto", Add<LeaveJoinReport>(join, "playerName", Ui<Text>("Name", join)), "leaveReportProto", Add<LeaveJoinReport>(leave, "playerName", Ui<Text>("Name", leave)),
 			"playerListScroll", scores, "playerList", list.GetComponent<PlayerList>(), "placeGraphics", places, "place4thText", Ui<Text>("Text", places[3]),
 			"waitingForPlayersObj", Ui("WaitingForPlayers", gameplay, false), "killReportList", Ui("KillReports", gameplay), "connectionFailureObj", Ui("ConnectionFailure", gameplay, false),

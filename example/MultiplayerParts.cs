@@ -13,16 +13,10 @@ public static class MultiplayerParts
 		screen.transform.SetParent(canvas.transform, false);
 		InviteScreen invite = screen.AddComponent<InviteScreen>();
 		screen.AddComponent<DestroyInOfflineMode>();
-		Button("InviteFriends", screen).onClick.AddPersistentListener(invite, "InviteClicked");
-		Button("InviteClose", screen).onClick.AddPersistentListener(screen, "SetActive", false);
+		LevelScenes.Ui<Button>("InviteFriends", screen).onClick.AddPersistentListener(invite, "InviteClicked");
+		LevelScenes.Ui<Button>("InviteClose", screen).onClick.AddPersistentListener(screen, "SetActive", false);
 		GameObject entry = list.transform.Find("InviteEntry").gameObject;
 		entry.AddComponent<Button>().onClick.AddPersistentListener(entry.AddComponent<InviteButton>(), "OnClick");
 	}
 
-	static Button Button(string name, GameObject parent)
-	{
-		GameObject go = new GameObject(name, typeof(RectTransform));
-		go.transform.SetParent(parent.transform, false);
-		return go.AddComponent<Button>();
-	}
 }

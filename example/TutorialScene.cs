@@ -78,7 +78,7 @@ public static class TutorialScene
 		LineRenderer path = Obj("Path", course).AddComponent<LineRenderer>();
 		path.enabled = false;
 
-		Set(manager, "prompt1", prompts[0], "prompt2", prompts[1], "prompt3", prompts[2], "prompt4", prompts[3], "prompt5", prompts[4],
+		MenuScene.Set(manager, "prompt1", prompts[0], "prompt2", prompts[1], "prompt3", prompts[2], "prompt4", prompts[3], "prompt5", prompts[4],
 			"tipText", tip, "spButton", special, "spButtonBg", specialBg, "waypoint1", waypoint, "pathRenderer", path, "canvas", canvas,
 			"hologramEnemyPrefab", Resources.Load(HologramPath), "hologramSpawn1", Obj("HologramSpawn1", course, -4f, 0f, 6f).transform,
 			"hologramSpawn2", Obj("HologramSpawn2", course, 0f, 0f, 7f).transform, "hologramSpawn3", Obj("HologramSpawn3", course, 4f, 0f, 6f).transform);
