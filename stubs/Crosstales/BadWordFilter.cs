@@ -1,5 +1,5 @@
 // Stands in for the Crosstales "Bad Word Filter" asset (Crosstales.BadWord): MultiManager.ReplaceAll with the bad-word manager.
-// Each source name is a word list in this folder (<source>.txt, one word a line); sources without a list are skipped.
+// Each source name is a word list in this folder (<source>.txt, one word a line, # a comment); sources without a list are skipped.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,7 +50,7 @@ namespace Crosstales.BadWord
 					{
 						foreach (string line in File.ReadAllLines(path))
 						{
-							if (line.Trim().Length > 0)
+							if (line.Trim().Length > 0 && !line.StartsWith("#"))
 							{
 								list.Add(Regex.Escape(line.Trim()));
 							}

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum PhotonTargets { All, Others, MasterClient, AllBuffered }
 
 public enum DisconnectCause { ExceptionOnConnect, DisconnectByServerTimeout }
 

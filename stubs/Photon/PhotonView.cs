@@ -66,7 +66,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
-		bool local = target == PhotonTargets.MasterClient ? PhotonNetwork.isMasterClient : target != PhotonTargets.Others && target != PhotonTargets.OthersBuffered;
+		bool local = target == PhotonTargets.MasterClient ? PhotonNetwork.isMasterClient : target != PhotonTargets.Others;
 		Execute(methodName, local, parameters);
 	}
 

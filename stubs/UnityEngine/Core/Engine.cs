@@ -112,7 +112,7 @@ namespace UnityEngine
 
 		static Transform[] t_(GameObject go) { return go.transform.children.ToArray(); }
 
-		internal static Object Clone(Object orig, Transform parent, bool stays, Vector3? pos, Quaternion rot, Action<GameObject> beforeAwake)
+		internal static Object Clone(Object orig, Transform parent, Vector3? pos, Quaternion rot)
 		{
 			if (!orig)
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -136,13 +136,12 @@ namespace UnityEngine
 			t.localPosition = og.transform.position;
 			t.localRotation = og.transform.rotation;
 			if (parent != null)
-				t.SetParent(parent, stays);
+				t.SetParent(parent, false);
 			if (pos.HasValue)
 			{
 				t.position = pos.Value;
 				t.rotation = rot;
 			}
-			beforeAwake?.Invoke(root);
 			building = was;
 			if (!building)
 				Propagate(root, true);
@@ -160,8 +159,6 @@ namespace UnityEngine
 			g.transform.localPosition = o.transform.localPosition;
 			g.transform.localRotation = o.transform.localRotation;
 			g.transform.localScale = o.transform.localScale;
-			if (o.transform is RectTransform r)
-				CopyFields(r, g.transform, map, 0);
 			foreach (Component c in o.comps)
 			{
 				if (c is Transform)
@@ -189,7 +186,7 @@ namespace UnityEngine
 			{
 				bool engine = t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
 				foreach (FieldInfo f in t.GetFields(All))
-					if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (engine || f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType))
+					if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (engine || f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serializable(f.FieldType))
 						f.SetValue(dst, Dup(f.GetValue(src), map, depth));
 			}
 		}
@@ -415,13 +412,6 @@ namespace UnityEngine
 			foreach (GameObject go in Live())
 				if (go.transform.parent == null)
 					Propagate(go, true);
-		}
-
-		internal static void Send(string message, object arg, bool hasArg)
-		{
-			foreach (Component c in Ticked())
-				if (!c.destroyed && c.go.activeInHierarchy)
-					Call(c, message, arg, hasArg);
 		}
 
 		internal static void Reset()

@@ -37,12 +37,6 @@ namespace UnityEngine
 			return go;
 		}
 
-		// Instantiate, with a call on the clone before its Awake (used by the network client for view ids).
-		public static GameObject Instantiate(GameObject prefab, Vector3 position, Quaternion rotation, Action<GameObject> beforeAwake)
-		{
-			return (GameObject)Engine.Clone(prefab, null, false, position, rotation, beforeAwake);
-		}
-
 		public static void LoadScene(string name) { Engine.Load(name); }
 		public static void Frame() { Engine.Frame(); }
 
@@ -53,9 +47,6 @@ namespace UnityEngine
 		}
 
 		public static void RunSeconds(float s) { Frames(Mathf.Max(1, (int)Math.Ceiling(s / DeltaTime - 1e-4))); }
-
-		// Sends a message (e.g. OnApplicationPause, true) to every component of the active objects.
-		public static void Send(string message, params object[] args) { Engine.Send(message, args.Length > 0 ? args[0] : null, args.Length > 0); }
 
 		public static void Reset()
 		{
@@ -135,7 +126,7 @@ namespace UnityEngine
 					{
 						string[] f = line.Split('\t');
 						if (f.Length == 3)
-							values[Uri.UnescapeDataString(f[0])] = f[1] == "i" ? int.Parse(f[2]) : f[1] == "f" ? float.Parse(f[2], System.Globalization.CultureInfo.InvariantCulture) : (object)Uri.UnescapeDataString(f[2]);
+							values[Uri.UnescapeDataString(f[0])] = f[1] == "i" ? int.Parse(f[2]) : (object)Uri.UnescapeDataString(f[2]);
 					}
 				return values;
 			}
@@ -143,10 +134,8 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0) { return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
 		public static void DeleteKey(string key)
@@ -165,7 +154,7 @@ namespace UnityEngine
 		{
 			List<string> lines = new List<string>();
 			foreach (KeyValuePair<string, object> p in Values)
-				lines.Add(Uri.EscapeDataString(p.Key) + "\t" + (p.Value is int ? "i\t" + p.Value : p.Value is float f ? "f\t" + f.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : "s\t" + Uri.EscapeDataString((string)p.Value)));
+				lines.Add(Uri.EscapeDataString(p.Key) + "\t" + (p.Value is int ? "i\t" + p.Value : "s\t" + Uri.EscapeDataString((string)p.Value)));
 			File.WriteAllLines(FilePath, lines);
 		}
 	}
@@ -179,7 +168,6 @@ namespace UnityEngine
 		}
 
 		public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Write("Warning: " + message); }
 		public static void LogError(object message) { Write("Error: " + message); }
 		public static void LogException(Exception exception) { Write("Exception: " + exception); }

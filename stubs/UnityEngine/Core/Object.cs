@@ -1,4 +1,5 @@
-// Stand-in for the engine's object model (UnityEngine.Object, GameObject, Component, Behaviour, MonoBehaviour, attributes).
+// Stand-in for the engine's object model (UnityEngine.Object, GameObject, Component, Behaviour, MonoBehaviour, attributes)
+// and the empty UnityEngine.SceneManagement namespace.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,11 +24,9 @@ namespace UnityEngine
 		public override int GetHashCode() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		public static Object Instantiate(Object original) { return Engine.Clone(original, null, false, null, Quaternion.identity, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
-		public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) { return Engine.Clone(original, parent, worldPositionStays, null, Quaternion.identity, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, null, false, position, rotation, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Engine.Clone(original, parent, false, position, rotation, null); }
+		public static Object Instantiate(Object original) { return Engine.Clone(original, null, null, Quaternion.identity); }
+		public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent, null, Quaternion.identity); }
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, null, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
@@ -75,8 +74,6 @@ namespace UnityEngine
 		public int layer;
 		public string tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -94,7 +91,6 @@ namespace UnityEngine
 			comps.Add(c);
 		}
 
-		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return tr; } }
 		public bool activeSelf { get { return self; } }
 		public bool activeInHierarchy { get { return self && !destroyed && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
@@ -170,7 +166,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
@@ -216,7 +211,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -264,11 +258,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class YieldInstruction
-	{
-	}
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -278,14 +268,14 @@ namespace UnityEngine
 		internal int frame = -1;
 	}
 
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal float seconds;
 
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 
@@ -319,8 +309,4 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public static class SceneManager
-	{
-		public static void LoadScene(string sceneName) { Application.LoadLevel(sceneName); }
-	}
 }

@@ -15,8 +15,6 @@ namespace UnityEngine
 
 		public Transform parent { get { return up_; } set { SetParent(value, true); } }
 		public Transform root { get { return up_ == null ? this : up_.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
 		public Vector3 position
@@ -34,7 +32,6 @@ namespace UnityEngine
 		public Vector3 lossyScale { get { return up_ == null ? localScale : Vector3.Scale(up_.lossyScale, localScale); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -100,7 +97,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-
 
 		public void SetAsLastSibling()
 		{

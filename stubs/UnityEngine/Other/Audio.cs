@@ -79,16 +79,8 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		[System.NonSerialized] private bool playing;
-
-		public bool isPlaying
-		{
-			get { return playing; }
-		}
-
 		public bool Play()
 		{
-			playing = true;
 			return true;
 		}
 
@@ -102,20 +94,9 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
-		private T Get<T>(string name)
-		{
-			object v;
-			return parameters.TryGetValue(name, out v) && v is T ? (T)v : default(T);
-		}
-
 		public void SetTrigger(string name)
 		{
 			parameters[name] = true;
-		}
-
-		public void ResetTrigger(string name)
-		{
-			parameters[name] = false;
 		}
 
 		public void SetBool(string name, bool value)
@@ -125,27 +106,13 @@ namespace UnityEngine
 
 		public bool GetBool(string name)
 		{
-			return Get<bool>(name);
+			object v;
+			return parameters.TryGetValue(name, out v) && v is bool && (bool)v;
 		}
 
 		public void SetInteger(string name, int value)
 		{
 			parameters[name] = value;
-		}
-
-		public int GetInteger(string name)
-		{
-			return Get<int>(name);
-		}
-
-		public void SetFloat(string name, float value)
-		{
-			parameters[name] = value;
-		}
-
-		public float GetFloat(string name)
-		{
-			return Get<float>(name);
 		}
 	}
 }

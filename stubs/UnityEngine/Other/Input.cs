@@ -5,8 +5,7 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+		A = 97, D = 100, S = 115, W = 119, X, Z = 122
 	}
 
 	public enum TouchPhase
@@ -22,7 +21,6 @@ namespace UnityEngine
 	{
 		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
 	}
 
@@ -85,22 +83,11 @@ namespace UnityEngine
 					{
 						Touch t = current[i];
 						t.phase = TouchPhase.Stationary;
-						t.deltaPosition = Vector2.zero;
 						current[i] = t;
 					}
 				}
 				return current.ToArray();
 			}
-		}
-
-		public static int touchCount
-		{
-			get { return touches.Length; }
-		}
-
-		public static Touch GetTouch(int index)
-		{
-			return touches[index];
 		}
 	}
 }

@@ -1,37 +1,12 @@
-// Stands in for the engine's rendering records (Renderer, MeshRenderer, LineRenderer, TrailRenderer, Material, Shader,
-// Texture, Texture2D, RenderTexture, Camera, Canvas, ParticleSystem). Nothing is drawn: no art exists.
+// Stands in for the engine's rendering records (Renderer, MeshRenderer, LineRenderer, TrailRenderer, Material,
+// Texture, Texture2D, RenderTexture, Camera, Canvas, ParticleSystem). Nothing is drawn: no art exists, so no pixels are kept.
 namespace UnityEngine
 {
-	public class Shader : Object
-	{
-		public static Shader Find(string name)
-		{
-			Shader s = new Shader();
-			s.name = name;
-			return s;
-		}
-	}
-
 	public class Material : Object
 	{
-		public Shader shader;
 		public Color color = Color.white;
 		public Texture mainTexture;
 		public Vector2 mainTextureOffset;
-
-		public Material(Shader shader)
-		{
-			this.shader = shader;
-		}
-
-		public Material(Material source)
-		{
-			name = source.name;
-			shader = source.shader;
-			color = source.color;
-			mainTexture = source.mainTexture;
-			mainTextureOffset = source.mainTextureOffset;
-		}
 	}
 
 	public class Renderer : Component
@@ -49,9 +24,7 @@ namespace UnityEngine
 			{
 				if (!ownMaterial)
 				{
-					Material m = sharedMaterial != null ? new Material(sharedMaterial) : new Material((Shader)null);
-					m.name += " (Instance)";
-					material = m;
+					material = sharedMaterial != null ? Instantiate(sharedMaterial) : new Material();
 				}
 				return sharedMaterial;
 			}
@@ -111,28 +84,13 @@ namespace UnityEngine
 
 	public enum TextureFormat
 	{
-		ARGB32 = 5,
-		RGBA32 = 4,
-		RGB24 = 3
+		ARGB32 = 5
 	}
 
 	public class Texture : Object
 	{
 		public int width;
 		public int height;
-		protected Color[] pixels = new Color[0];
-
-		protected void Allocate(int w, int h)
-		{
-			width = w;
-			height = h;
-			pixels = new Color[w * h];
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			return x >= 0 && y >= 0 && x < width && y < height ? pixels[y * width + x] : Color.clear;
-		}
 	}
 
 	public class RenderTexture : Texture
@@ -141,15 +99,8 @@ namespace UnityEngine
 
 		public RenderTexture(int width, int height, int depth)
 		{
-			Allocate(width, height);
-		}
-
-		internal void Fill(Color c)
-		{
-			for (int i = 0; i < pixels.Length; i++)
-			{
-				pixels[i] = c;
-			}
+			this.width = width;
+			this.height = height;
 		}
 	}
 
@@ -157,33 +108,16 @@ namespace UnityEngine
 	{
 		public Texture2D(int width, int height)
 		{
-			Allocate(width, height);
+			this.width = width;
+			this.height = height;
 		}
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height)
 		{
 		}
 
-		/// <summary>
-		/// Copies the source rectangle of the active render texture to (destX, destY).
-		/// </summary>
 		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
 		{
-			RenderTexture rt = RenderTexture.active;
-			if (rt == null)
-			{
-				return;
-			}
-			for (int y = 0; y < (int)source.height; y++)
-			{
-				for (int x = 0; x < (int)source.width; x++)
-				{
-					if (destX + x < width && destY + y < height)
-					{
-						pixels[(destY + y) * width + destX + x] = rt.GetPixel((int)source.x + x, (int)source.y + y);
-					}
-				}
-			}
 		}
 
 		public void Apply()
@@ -212,7 +146,8 @@ namespace UnityEngine
 					ok = true;
 				}
 			}
-			Allocate(w, h);
+			width = w;
+			height = h;
 			return ok;
 		}
 	}
@@ -222,7 +157,6 @@ namespace UnityEngine
 		public float fieldOfView = 60f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
-		public Color backgroundColor = Color.black;
 		public RenderTexture targetTexture;
 
 		/// <summary>
@@ -253,15 +187,8 @@ namespace UnityEngine
 			get { return targetTexture != null ? targetTexture.height : Screen.height; }
 		}
 
-		/// <summary>
-		/// No art is drawn, so the target holds the background colour.
-		/// </summary>
 		public void Render()
 		{
-			if (targetTexture != null)
-			{
-				targetTexture.Fill(backgroundColor);
-			}
 		}
 
 		// Half the view's height at distance z.
@@ -298,16 +225,10 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		[System.NonSerialized] private bool playing;
-		[System.NonSerialized] private int count;
 
 		public bool isPlaying
 		{
 			get { return playing; }
-		}
-
-		public int particleCount
-		{
-			get { return count; }
 		}
 
 		public void Play()
@@ -322,12 +243,10 @@ namespace UnityEngine
 
 		public void Clear()
 		{
-			count = 0;
 		}
 
 		public void Emit(int count)
 		{
-			this.count += count;
 		}
 	}
 }

@@ -6,7 +6,7 @@ using System.Net.Http;
 
 namespace UnityEngine
 {
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
@@ -14,15 +14,12 @@ namespace UnityEngine
 		private string failure;
 		private volatile bool done;
 
-		public string url { get; private set; }
-
 		public WWW(string url)
 		{
-			this.url = url;
-			Fetch();
+			Fetch(url);
 		}
 
-		private async void Fetch()
+		private async void Fetch(string url)
 		{
 			try
 			{
@@ -42,11 +39,6 @@ namespace UnityEngine
 			done = true;
 		}
 
-		public bool isDone
-		{
-			get { return done; }
-		}
-
 		public override bool keepWaiting
 		{
 			get { return !done; }
@@ -60,14 +52,9 @@ namespace UnityEngine
 			get { return done ? failure : null; }
 		}
 
-		public byte[] bytes
-		{
-			get { return done ? data : new byte[0]; }
-		}
-
 		public string text
 		{
-			get { return System.Text.Encoding.UTF8.GetString(bytes); }
+			get { return done ? System.Text.Encoding.UTF8.GetString(data) : ""; }
 		}
 
 		public Texture2D texture
@@ -75,13 +62,9 @@ namespace UnityEngine
 			get
 			{
 				Texture2D t = new Texture2D(2, 2);
-				t.LoadImage(bytes);
+				t.LoadImage(done ? data : new byte[0]);
 				return t;
 			}
-		}
-
-		public void Dispose()
-		{
 		}
 
 		/// <summary>
@@ -101,14 +84,9 @@ namespace UnityEngine
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult
-	{
-		Ok
-	}
-
 	public static class Analytics
 	{
-		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
 			List<string> parts = new List<string>();
 			foreach (KeyValuePair<string, object> p in eventData)
@@ -116,7 +94,6 @@ namespace UnityEngine.Analytics
 				parts.Add(p.Key + "=" + p.Value);
 			}
 			Debug.Log("Analytics event " + customEventName + " {" + string.Join(", ", parts) + "}");
-			return AnalyticsResult.Ok;
 		}
 	}
 }

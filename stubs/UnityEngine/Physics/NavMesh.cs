@@ -5,34 +5,15 @@ namespace UnityEngine
 	public struct NavMeshHit
 	{
 		public Vector3 position;
-		public Vector3 normal;
-		public float distance;
-		public int mask;
-		public bool hit;
-	}
-
-	public enum NavMeshPathStatus
-	{
-		PathComplete,
-		PathPartial,
-		PathInvalid
 	}
 
 	public class NavMeshPath
 	{
 		public Vector3[] corners = new Vector3[0];
-		public NavMeshPathStatus status = NavMeshPathStatus.PathInvalid;
-
-		public void ClearCorners()
-		{
-			corners = new Vector3[0];
-		}
 	}
 
 	public static class NavMesh
 	{
-		public const int AllAreas = -1;
-
 		internal static Vector3 OnGround(Vector3 p)
 		{
 			return new Vector3(p.x, 0f, p.z);
@@ -41,18 +22,12 @@ namespace UnityEngine
 		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
 		{
 			hit = new NavMeshHit();
-			float d = Mathf.Abs(sourcePosition.y);
-			if (d > maxDistance)
+			if (Mathf.Abs(sourcePosition.y) > maxDistance)
 			{
 				hit.position = new Vector3(Mathf.Infinity, Mathf.Infinity, Mathf.Infinity);
-				hit.distance = Mathf.Infinity;
 				return false;
 			}
 			hit.position = OnGround(sourcePosition);
-			hit.normal = Vector3.up;
-			hit.distance = d;
-			hit.mask = 1;
-			hit.hit = true;
 			return true;
 		}
 
@@ -63,15 +38,12 @@ namespace UnityEngine
 		{
 			hit = new NavMeshHit();
 			hit.position = OnGround(targetPosition);
-			hit.distance = (hit.position - OnGround(sourcePosition)).magnitude;
-			hit.mask = 1;
 			return false;
 		}
 
 		public static bool CalculatePath(Vector3 sourcePosition, Vector3 targetPosition, int areaMask, NavMeshPath path)
 		{
 			path.corners = new Vector3[] { OnGround(sourcePosition), OnGround(targetPosition) };
-			path.status = NavMeshPathStatus.PathComplete;
 			return true;
 		}
 	}
@@ -108,12 +80,6 @@ namespace UnityEngine
 		{
 			get { Place(); return target; }
 			set { Place(); target = NavMesh.OnGround(value); }
-		}
-
-		public bool SetDestination(Vector3 target)
-		{
-			destination = target;
-			return true;
 		}
 
 		public Vector3 desiredVelocity

@@ -6,18 +6,15 @@ namespace UnityEngine
 {
 	public struct LayerMask
 	{
-		private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Players" };
-		private static readonly string[] table = Fill();
+		// The engine's built-in layers; the host names the game's own.
+		private static readonly string[] table = Fill("Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI");
 
 		public int value;
 
-		private static string[] Fill()
+		private static string[] Fill(params string[] names)
 		{
 			string[] t = new string[32];
-			for (int i = 0; i < 32; i++)
-			{
-				t[i] = i < names.Length ? names[i] : "";
-			}
+			names.CopyTo(t, 0);
 			return t;
 		}
 
@@ -32,25 +29,6 @@ namespace UnityEngine
 		public static int NameToLayer(string layerName)
 		{
 			return string.IsNullOrEmpty(layerName) ? -1 : System.Array.IndexOf(table, layerName);
-		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < 32 ? table[layer] : "";
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string n in layerNames)
-			{
-				int l = NameToLayer(n);
-				if (l >= 0)
-				{
-					mask |= 1 << l;
-				}
-			}
-			return mask;
 		}
 
 		public static implicit operator int(LayerMask mask)
@@ -72,33 +50,11 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 		public Collider collider;
-
-		public Transform transform
-		{
-			get { return collider != null ? collider.transform : null; }
-		}
-
-		public Rigidbody rigidbody
-		{
-			get { return collider != null ? collider.attachedRigidbody : null; }
-		}
 	}
 
 	public class Collision
 	{
 		public Collider collider;
-		public Rigidbody rigidbody;
-		public Vector3 relativeVelocity;
-
-		public GameObject gameObject
-		{
-			get { return collider.gameObject; }
-		}
-
-		public Transform transform
-		{
-			get { return collider.transform; }
-		}
 	}
 
 	public abstract class Collider : Component
@@ -109,20 +65,6 @@ namespace UnityEngine
 		public Rigidbody attachedRigidbody
 		{
 			get { return GetComponentInParent<Rigidbody>(); }
-		}
-
-		public Bounds bounds
-		{
-			get
-			{
-				Shape s = Shape();
-				return new Bounds(s.center, s.extents * 2f);
-			}
-		}
-
-		public Vector3 ClosestPoint(Vector3 position)
-		{
-			return Shape().Closest(position);
 		}
 
 		internal abstract Shape Shape();
@@ -146,7 +88,6 @@ namespace UnityEngine
 	/// </summary>
 	public class BoxCollider : Collider
 	{
-		public Vector3 center;
 		public Vector3 size = Vector3.one;
 
 		internal override Shape Shape()
@@ -158,7 +99,7 @@ namespace UnityEngine
 			Vector3 e = new Vector3(Mathf.Abs(1 - 2 * (yy + zz)) * h.x + Mathf.Abs(2 * (xy - wz)) * h.y + Mathf.Abs(2 * (xz + wy)) * h.z,
 				Mathf.Abs(2 * (xy + wz)) * h.x + Mathf.Abs(1 - 2 * (xx + zz)) * h.y + Mathf.Abs(2 * (yz - wx)) * h.z,
 				Mathf.Abs(2 * (xz - wy)) * h.x + Mathf.Abs(2 * (yz + wx)) * h.y + Mathf.Abs(1 - 2 * (xx + yy)) * h.z);
-			return new Shape(this, transform.TransformPoint(center), e, -1f);
+			return new Shape(this, transform.position, e, -1f);
 		}
 	}
 
@@ -263,11 +204,10 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
-		public float mass = 1f;
 
 		public void AddForce(Vector3 force)
 		{
-			velocity += force * (Time.fixedDeltaTime / mass);
+			velocity += force * Time.fixedDeltaTime;
 		}
 
 		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius)
@@ -281,7 +221,7 @@ namespace UnityEngine
 
 		public void AddTorque(Vector3 torque)
 		{
-			angularVelocity += torque * (Time.fixedDeltaTime / mass);
+			angularVelocity += torque * Time.fixedDeltaTime;
 		}
 	}
 
@@ -443,16 +383,7 @@ namespace UnityEngine
 				return;
 			}
 			bool trigger = self.isTrigger || other.isTrigger;
-			object arg = other;
-			if (!trigger)
-			{
-				Collision c = new Collision();
-				c.collider = other;
-				c.rigidbody = other.attachedRigidbody;
-				Rigidbody mine = self.attachedRigidbody;
-				c.relativeVelocity = (c.rigidbody != null ? c.rigidbody.velocity : Vector3.zero) - (mine != null ? mine.velocity : Vector3.zero);
-				arg = c;
-			}
+			object arg = trigger ? other : (object)new Collision { collider = other };
 			string message = trigger ? "OnTriggerEnter" : "OnCollisionEnter";
 			self.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
 			Rigidbody rb = self.attachedRigidbody;

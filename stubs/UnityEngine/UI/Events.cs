@@ -1,4 +1,4 @@
-// Stands in for the engine's events (UnityEngine.Events: UnityEvent, UnityAction) and event system
+// Stands in for the engine's events (UnityEngine.Events: UnityEvent with scene listeners) and event system
 // (UnityEngine.EventSystems: EventSystem, PointerEventData, pointer handler interfaces).
 using System;
 using System.Collections.Generic;
@@ -6,10 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
-
-	public delegate void UnityAction<T0>(T0 arg0);
-
 	/// <summary>
 	/// A listener set up with the scene (the inspector's kind): a method by name on a target, with the event's arguments
 	/// or one fixed argument. It is copied with the object, so a clone's listener calls the clone's part.
@@ -85,11 +81,6 @@ namespace UnityEngine.Events
 			persistentCalls.Add(call);
 		}
 
-		public int GetPersistentEventCount()
-		{
-			return persistentCalls.Count;
-		}
-
 		protected void InvokePersistent(object[] args)
 		{
 			foreach (PersistentCall call in persistentCalls.ToArray())
@@ -119,118 +110,40 @@ namespace UnityEngine.Events
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
-		[NonSerialized] private List<UnityAction> listeners = new List<UnityAction>();
-
-		public void AddListener(UnityAction call)
-		{
-			listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction call)
-		{
-			listeners.Remove(call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
-		}
-
 		public void Invoke()
 		{
 			InvokePersistent(new object[0]);
-			foreach (UnityAction a in listeners.ToArray())
-			{
-				a();
-			}
 		}
 	}
 
 	[Serializable]
 	public class UnityEvent<T0> : UnityEventBase
 	{
-		[NonSerialized] private List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-		public void AddListener(UnityAction<T0> call)
-		{
-			listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			listeners.Remove(call);
-		}
-
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
-		}
-
 		public void Invoke(T0 arg0)
 		{
 			InvokePersistent(new object[] { arg0 });
-			foreach (UnityAction<T0> a in listeners.ToArray())
-			{
-				a(arg0);
-			}
 		}
 	}
 }
 
 namespace UnityEngine.EventSystems
 {
-	public class UIBehaviour : MonoBehaviour
+	public class EventSystem : MonoBehaviour
 	{
-		public virtual bool IsActive()
-		{
-			return isActiveAndEnabled;
-		}
-	}
-
-	public class EventSystem : UIBehaviour
-	{
-		public static EventSystem current;
 		public int pixelDragThreshold = 5;
-
-		private void OnEnable()
-		{
-			current = this;
-		}
 	}
 
-	public class BaseEventData
-	{
-		public BaseEventData(EventSystem eventSystem)
-		{
-		}
-	}
-
-	public class PointerEventData : BaseEventData
-	{
-		public int pointerId;
-		public Vector2 position;
-
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
-		{
-		}
-	}
-
-	public interface IEventSystemHandler
+	public class PointerEventData
 	{
 	}
 
-	public interface IPointerDownHandler : IEventSystemHandler
+	public interface IPointerDownHandler
 	{
 		void OnPointerDown(PointerEventData eventData);
 	}
 
-	public interface IPointerUpHandler : IEventSystemHandler
+	public interface IPointerUpHandler
 	{
 		void OnPointerUp(PointerEventData eventData);
-	}
-
-	public interface IPointerClickHandler : IEventSystemHandler
-	{
-		void OnPointerClick(PointerEventData eventData);
 	}
 }

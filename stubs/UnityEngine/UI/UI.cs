@@ -1,4 +1,4 @@
-// Stands in for the engine's UI widgets (UnityEngine.UI): Graphic, Text, Image, RawImage, Button, Toggle, Dropdown,
+// Stands in for the engine's UI widgets (UnityEngine.UI): Graphic, Text, Image, Button, Toggle, Dropdown,
 // InputField, ScrollRect, Slider. Nothing is drawn; values are kept and change events raised as in the engine.
 using System;
 using System.Collections.Generic;
@@ -7,22 +7,17 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Graphic : UIBehaviour
+	public class Graphic : MonoBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 	}
 
-	public class MaskableGraphic : Graphic
-	{
-	}
-
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		public string text = "";
 	}
 
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		[SerializeField] private float m_FillAmount = 1f;
 
@@ -33,22 +28,16 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class RawImage : MaskableGraphic
+	public class Selectable : MonoBehaviour
 	{
-		public Texture texture;
-	}
-
-	public class Selectable : UIBehaviour
-	{
-		public bool interactable = true;
-
+		// Nothing makes a widget non-interactable here: only a hidden or disabled one takes no input.
 		public bool IsInteractable()
 		{
-			return interactable && IsActive();
+			return isActiveAndEnabled;
 		}
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
 		[Serializable]
 		public class ButtonClickedEvent : UnityEvent
@@ -56,17 +45,9 @@ namespace UnityEngine.UI
 		}
 
 		public ButtonClickedEvent onClick = new ButtonClickedEvent();
-
-		public void OnPointerClick(PointerEventData eventData)
-		{
-			if (IsInteractable())
-			{
-				onClick.Invoke();
-			}
-		}
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler
+	public class Toggle : Selectable
 	{
 		[Serializable]
 		public class ToggleEvent : UnityEvent<bool>
@@ -132,22 +113,12 @@ namespace UnityEngine.UI
 		{
 			public string text;
 
-			public OptionData()
-			{
-			}
-
 			public OptionData(string text)
 			{
 				this.text = text;
 			}
 		}
 
-		[Serializable]
-		public class DropdownEvent : UnityEvent<int>
-		{
-		}
-
-		public DropdownEvent onValueChanged = new DropdownEvent();
 		public List<OptionData> options = new List<OptionData>();
 		[SerializeField] private int m_Value;
 
@@ -157,15 +128,7 @@ namespace UnityEngine.UI
 		public int value
 		{
 			get { return m_Value; }
-			set
-			{
-				value = Mathf.Clamp(value, 0, Mathf.Max(options.Count - 1, 0));
-				if (m_Value != value)
-				{
-					m_Value = value;
-					onValueChanged.Invoke(value);
-				}
-			}
+			set { m_Value = Mathf.Clamp(value, 0, Mathf.Max(options.Count - 1, 0)); }
 		}
 	}
 
@@ -203,7 +166,7 @@ namespace UnityEngine.UI
 	/// <summary>
 	/// Positions are not clamped (the engine's elastic scrolling goes past 0 and 1).
 	/// </summary>
-	public class ScrollRect : UIBehaviour
+	public class ScrollRect : MonoBehaviour
 	{
 		[Serializable]
 		public class ScrollRectEvent : UnityEvent<Vector2>
@@ -213,29 +176,25 @@ namespace UnityEngine.UI
 		public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 		[SerializeField] private Vector2 m_Position;
 
-		public Vector2 normalizedPosition
+		private void Move(Vector2 value)
 		{
-			get { return m_Position; }
-			set
+			if (m_Position != value)
 			{
-				if (m_Position != value)
-				{
-					m_Position = value;
-					onValueChanged.Invoke(value);
-				}
+				m_Position = value;
+				onValueChanged.Invoke(value);
 			}
 		}
 
 		public float horizontalNormalizedPosition
 		{
 			get { return m_Position.x; }
-			set { normalizedPosition = new Vector2(value, m_Position.y); }
+			set { Move(new Vector2(value, m_Position.y)); }
 		}
 
 		public float verticalNormalizedPosition
 		{
 			get { return m_Position.y; }
-			set { normalizedPosition = new Vector2(m_Position.x, value); }
+			set { Move(new Vector2(m_Position.x, value)); }
 		}
 	}
 }
