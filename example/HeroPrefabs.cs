@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using static MenuScene;
 using Special = FireEffect.SpecialAttackDescriptor;
@@ -42,7 +43,8 @@ public static class HeroPrefabs
 		Transform legs = Part("Legs", go.transform, 0.5f), torso = Part("Torso", go.transform, 1.2f), head = Part("Head", torso, 0.7f);
 		Transform muzzle = Obj("Muzzle", torso).transform;
 		muzzle.localPosition = new Vector3(0f, 0f, 0.6f);
-		go.AddComponent<Animator>();
+		// The walking states step on both feet each cycle.
+		go.AddComponent<Animator>().clips = new[] { "walk", "walkLeft", "walkRight", "run" }.Select(s => Clip(s, 0.5f, true, 0.1f, "PlayFootStep", 0.35f, "PlayFootStep")).ToArray();
 		Body body = Set(go.AddComponent<Body>(), "id", Ids[index], "standardAttack", standard, "specialAttack", special, "animationCharacterType", index);
 		body.characterName = name;
 		body.characterPower = power;

@@ -38,7 +38,8 @@ public static class MenuScene
 
 		Transform p;
 		MenuStart start = MenuOf<MenuStart>("MenuStart", MenuType.START, out p);
-		start.gameObject.AddComponent<Animation>();
+		// The intro: a whoosh, the hero, the title sound, then the music.
+		start.gameObject.AddComponent<Animation>().clip = Clip("Intro", 1.2f, false, 0.2f, "PlayWhoosh", 0.5f, "ShowStartCharacter", 0.8f, "PlayChing", 1.1f, "PlayMusic");
 		start.menuChar = new GameObject("MenuChar");
 		start.menuChar.transform.SetParent(start.transform, false);
 		start.menuChar.AddComponent<MenuChar>();
@@ -178,6 +179,7 @@ public static class MenuScene
 			Set(menu, f, Make<Text>(tag + f, p));
 		Animation coins = Make<Animation>(tag + "Coins", p);
 		coins.gameObject.AddComponent<CoinUIupdate>();
+		coins.clip = Clip("CoinsIn", 0.6f, false, 0.4f, "UpdateCoinUI");
 		GameObject reward = Obj(tag + "CoinReward", p), video = Obj(tag + "RewardVideo", p, false), next = Obj(tag + "Continue", p, false);
 		Btn(tag + "Collect", reward.transform, menu, "AcceptCoins", false);
 		Btn(tag + "DoubleCoins", video.transform, menu, "AcceptCoins", true);
@@ -258,6 +260,15 @@ public static class MenuScene
 	public static T Make<T>(string name, Transform parent, bool active = true) where T : Component
 	{
 		return Obj(name, parent, active).AddComponent<T>();
+	}
+
+	/// <summary>A clip of the given length sending its events to its object: time, method, time, method...</summary>
+	public static AnimationClip Clip(string name, float length, bool loop, params object[] events)
+	{
+		AnimationClip clip = new AnimationClip { name = name, length = length, wrapMode = loop ? WrapMode.Loop : WrapMode.Once };
+		for (int i = 0; i < events.Length; i += 2)
+			clip.AddEvent(new AnimationEvent { time = (float)events[i], functionName = (string)events[i + 1] });
+		return clip;
 	}
 
 	/// <summary>Sets fields by name at any access level, as the inspector does: name, value, name, value...</summary>

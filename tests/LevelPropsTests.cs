@@ -95,11 +95,13 @@ public class LevelPropsTests : IDisposable
 		for (int level = 1; level <= grounds.Length; level++)
 		{
 			Play(level);
-			for (int i = 0; i < 3; i++)
+			string ground = "Footstep_" + grounds[level - 1];
+			Until(() =>
 			{
-				Me.GetBody().PlayFootStep();
-				Host.Frame();
-			}
+				Steer(Me.transform.position + Vector3.right * 5f);
+				return Heard(ground + "_Tock_Double") + Heard(ground + "_Tick_Double") == 3;
+			}, 3f, "walk three steps");
+			Steer(Me.transform.position);
 			Assert.Equal(2, Heard("Footstep_" + grounds[level - 1] + "_Tock_Double"));
 			Assert.Equal(1, Heard("Footstep_" + grounds[level - 1] + "_Tick_Double"));
 		}

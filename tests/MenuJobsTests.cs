@@ -72,6 +72,10 @@ public class MenuJobsTests : IDisposable
 	{
 		Launch();
 		AssertOpen(MenuType.START);
+		Assert.False(Find("MenuChar").activeSelf);
+		Host.RunSeconds(1.2f);
+		Assert.True(Find("MenuChar").activeSelf);
+		Assert.True(Find("MenuMusic").GetComponent<AudioSource>().isPlaying);
 		Assert.Equal(1f, AudioListener.volume);
 		Click("SoundOnButton");
 		Assert.Equal(0f, AudioListener.volume);

@@ -159,6 +159,8 @@ public class SinglePlayerTests : IDisposable
 		int before = Coins;
 		TestHost.Click("SPCollect");
 		Assert.Equal(before + 11, Coins);
+		Host.RunSeconds(0.5f);
+		Assert.Equal("" + Coins, Text("SPplayerCoinsText"));
 
 		TestHost.Click("SPPlayAgain");
 		Assert.Equal(MatchManager.MatchState.Play, Match.matchState);

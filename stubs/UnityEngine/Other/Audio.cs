@@ -1,5 +1,5 @@
 // Stands in for the engine's audio and animation records (AudioClip, AudioSource, AudioListener, Animation, Animator).
-// No sound is made and no pose computed; play state, volumes and parameters are kept.
+// No sound is made and no pose computed; play state, volumes and parameters are kept, and clips send their events.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -77,16 +77,82 @@ namespace UnityEngine
 		}
 	}
 
+	public enum WrapMode { Once = 1, Loop = 2 }
+
+	public class AnimationEvent
+	{
+		public float time;
+		public string functionName;
+	}
+
+	// A clip has no curves here, only its length, wrap mode and the events it sends to its object while playing.
+	public class AnimationClip : Object
+	{
+		public float length;
+		public WrapMode wrapMode = WrapMode.Once;
+		internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			events.Add(evt);
+		}
+	}
+
+	// Plays one clip at a time on an object: each frame sends the events whose time the clip passed.
+	internal class ClipPlayer
+	{
+		private AnimationClip clip;
+		private float time;
+
+		internal bool Start(AnimationClip c)
+		{
+			clip = c;
+			time = 0f;
+			return c != null;
+		}
+
+		internal void Tick(GameObject go)
+		{
+			if (clip == null)
+				return;
+			float to = time + Time.deltaTime;
+			while (true)
+			{
+				foreach (AnimationEvent e in clip.events.ToArray())
+					if (e.time >= time && e.time < to)
+						go.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+				if (clip == null || to < clip.length)
+					break;
+				if (clip.wrapMode != WrapMode.Loop || clip.length <= 0f)
+				{
+					clip = null;
+					return;
+				}
+				to -= clip.length;
+				time = 0f;
+			}
+			time = to;
+		}
+	}
+
 	public class Animation : Behaviour
 	{
+		public AnimationClip clip;
+		private readonly ClipPlayer player = new ClipPlayer();
+
 		public bool Play()
 		{
-			return true;
+			return player.Start(clip);
 		}
 
 		public bool Play(string animation)
 		{
-			return Play();
+			return player.Start(clip != null && clip.name == animation ? clip : null);
+		}
+
+		void Update()
+		{
+			player.Tick(gameObject);
 		}
 	}
 
@@ -94,9 +160,21 @@ namespace UnityEngine
 	{
 		private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
+		// The states: a trigger plays the clip of its name.
+		public AnimationClip[] clips = new AnimationClip[0];
+		private readonly ClipPlayer player = new ClipPlayer();
+
 		public void SetTrigger(string name)
 		{
 			parameters[name] = true;
+			foreach (AnimationClip c in clips)
+				if (c.name == name)
+					player.Start(c);
+		}
+
+		void Update()
+		{
+			player.Tick(gameObject);
 		}
 
 		public void SetBool(string name, bool value)
