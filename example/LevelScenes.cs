@@ -58,7 +58,9 @@ public static class LevelScenes
 		Click(inviteButton, Add<InviteButton>(inviteButton), "OnClick");
 		inviteButton.AddComponent<DestroyInOfflineMode>();
 		Click(scoresButton, Add<ScoresButton>(scoresButton, "scoresList", scores, "inputManager", input), "OnPressed");
-		Click(Ui("RespawnButton", gameplay), uiManager, "RespawnButtonClicked");
+		GameObject respawn = Ui("RespawnButton", gameplay);
+		respawn.AddComponent<DestroyInOfflineMode>();
+		Click(respawn, uiManager, "RespawnButtonClicked");
 		Click(Ui("EndGameButton", gameplay), uiManager, "EndGameButtonClicked");
 
 		GameObject match = Obj("MatchManager", null);

@@ -15,9 +15,10 @@ public class Arena : Photon.PunBehaviour
 	[SerializeField] private SpawnPoint[] spawnPoints = new SpawnPoint[0];
 	[SerializeField] private PickupSpawn[] pickupSpawns = new PickupSpawn[0];
 	/// <summary>
-	/// Seconds between a granted spawn request and the spawn.
+	/// Seconds between a granted spawn request and the spawn: longer than the 2 s after which a player
+	/// still without a granted spawn takes the master role and spawns itself (NetworkedPlayer.GuaranteeSpawn).
 	/// </summary>
-	[SerializeField] private float spawnDelay = 1f;
+	[SerializeField] private float spawnDelay = 2.5f;
 
 	/// <summary>
 	/// Master only: the spawn point index each player view holds until it spawns there.

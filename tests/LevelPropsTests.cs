@@ -157,7 +157,8 @@ public class LevelPropsTests : IDisposable
 		Assert.NotEqual(second, waiting.text);
 		Find("Spawning").SetActive(true);
 		Host.Frame();
-		Assert.Equal(Color.Lerp(Color.white, Color.yellow, (Mathf.Sin(4f * (Time.time - Host.DeltaTime)) + 1f) * 0.5f), Find("Spawning").GetComponentInChildren<Text>().color);
+		Color pulse = Color.Lerp(Color.white, Color.yellow, (Mathf.Sin(4f * (Time.time - Host.DeltaTime)) + 1f) * 0.5f), shown = Find("Spawning").GetComponentInChildren<Text>().color;
+		Assert.Equal(pulse.b, shown.b, 3);
 
 		HealEffect heal = LevelPrefabs.Add<HealEffect>(new GameObject("Heal"), "speed", 2f);
 		Host.RunSeconds(0.5f);

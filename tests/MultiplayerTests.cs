@@ -274,6 +274,13 @@ public class MultiplayerTests : IDisposable
 		Host.Frames(2);
 		Assert.Equal(MatchManager.MatchState.Play, Match().matchState);
 		Assert.Equal(MenuType.COUNT, MenusManager.Instance().GetCurMenuType());
+		Host.RunSeconds(2.5f);
+		Click("RespawnButton");
+		Assert.False(NetworkedPlayer.myPlayer.isAlive);
+		Host.RunSeconds(2.6f);
+		Assert.True(NetworkedPlayer.myPlayer.isAlive);
+		Assert.True(PhotonNetwork.isMasterClient);
+		Assert.Equal(1, Match().ScoresList().Find(e => e.player == PhotonNetwork.player).deaths);
 		Click("EndGameButton");
 		Host.Frames(3);
 		Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
@@ -327,6 +334,17 @@ public class MultiplayerTests : IDisposable
 		Assert.True(Shown("MPRank2"));
 		Assert.Equal("3\n4\n0\n10", Text("MPcoinsText"));
 		Assert.Equal("17", Text("MPtotalCoinsText"));
+	}
+
+	[Fact]
+	public void PausingTheAppLeavesAnOnlineMatch()
+	{
+		Launch();
+		HostGame();
+		Host.Send("OnApplicationPause", true);
+		Host.Frames(3);
+		Assert.False(PhotonNetwork.inRoom);
+		Assert.Equal(MenuType.MP_MATCH_OVER, MenusManager.Instance().GetCurMenuType());
 	}
 
 	[Fact]

@@ -46,7 +46,7 @@ public static class TestHost
 		AudioListener.volume = 1f;
 		MenusManager.lastMenu = MenuType.COUNT;
 		TutorialManager.hasDoneTutorial = TutorialManager.inTutorial = false;
-		InviteManager.gameHasLoaded = false;
+		InviteManager.gameHasLoaded = ShareButton.isSharing = false;
 		Scenes.RegisterAll();
 		Host.LoadScene(Scenes.First);
 		Host.Frames(3);

@@ -414,6 +414,13 @@ namespace UnityEngine
 					Propagate(go, true);
 		}
 
+		internal static void Send(string message, object arg)
+		{
+			foreach (Component c in Ticked())
+				if (!c.destroyed && c.go.activeInHierarchy)
+					Call(c, message, arg, true);
+		}
+
 		internal static void Reset()
 		{
 			foreach (GameObject go in objects)

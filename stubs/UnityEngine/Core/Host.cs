@@ -48,6 +48,9 @@ namespace UnityEngine
 
 		public static void RunSeconds(float s) { Frames(Mathf.Max(1, (int)Math.Ceiling(s / DeltaTime - 1e-4))); }
 
+		// Sends a message with its argument (OnApplicationPause, true) to every component of the active objects.
+		public static void Send(string message, object arg) { Engine.Send(message, arg); }
+
 		public static void Reset()
 		{
 			Engine.Reset();
