@@ -280,6 +280,8 @@ public class SinglePlayerTests : IDisposable
 			Walk(key.Key, 0.5f);
 			Assert.True(Vector3.Dot(Me.transform.position - from, key.Value) > 0.5f);
 		}
+		// Back below the cover wall's line, so the wall never stands between the player and the bot.
+		Walk(KeyCode.S, 1.5f);
 		Animator anim = Me.GetBody().GetComponent<Animator>();
 		Input.SetKey(KeyCode.X, true);
 		Host.Frame();
