@@ -111,9 +111,9 @@ public static class LevelPrefabs
 	/// A child object, parented before it gets components: under a template or while a scene builds,
 	/// their Awake waits.
 	/// </summary>
-	public static GameObject Obj(string name, GameObject parent, float x = 0f, float y = 0f, float z = 0f, bool ui = false)
+	public static GameObject Obj(string name, GameObject parent, float x = 0f, float y = 0f, float z = 0f)
 	{
-		GameObject go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+		GameObject go = new GameObject(name);
 		if (parent != null)
 		{
 			go.transform.SetParent(parent.transform, false);

@@ -50,7 +50,7 @@ public static class LevelProps
 	/// </summary>
 	static Text Message(Transform parent, string text)
 	{
-		GameObject go = Obj("Text", parent.gameObject, ui: true);
+		GameObject go = MenuScene.Obj("Text", parent);
 		go.AddComponent<GraphicIgnoreRaycast>();
 		return Add<Text>(go, "text", text);
 	}

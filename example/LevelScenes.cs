@@ -125,9 +125,7 @@ public static class LevelScenes
 
 	public static GameObject Ui(string name, GameObject parent, bool active = true)
 	{
-		GameObject go = Obj(name, parent, ui: true);
-		go.SetActive(active);
-		return go;
+		return MenuScene.Obj(name, parent != null ? parent.transform : null, active);
 	}
 
 	public static T Ui<T>(string name, GameObject parent) where T : Component
