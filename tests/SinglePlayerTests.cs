@@ -4,6 +4,7 @@ using UnityEngine;
 using Xunit;
 using Effect = FireEffect.LastingEffectType;
 using Object = UnityEngine.Object;
+using static TestHost;
 
 /// <summary>
 /// Jobs 8, 16, 18, 19 and 20: a single-player match against the bots, entered from the first scene
@@ -39,22 +40,6 @@ public class SinglePlayerTests : IDisposable
 		TestHost.Click("SinglePlayerButton");
 		TestHost.Click("SPLevel1");
 		Assert.True(Until(() => Me != null && Me.isAlive && Bot != null && Bot.isAlive, 5f));
-	}
-
-	/// <summary>
-	/// Runs frames until the condition holds, for at most the given game seconds.
-	/// </summary>
-	static bool Until(Func<bool> done, float seconds)
-	{
-		for (float t = 0f; !done(); t += Host.DeltaTime)
-		{
-			if (t > seconds)
-			{
-				return false;
-			}
-			Host.Frame();
-		}
-		return true;
 	}
 
 	/// <summary>

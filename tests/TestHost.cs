@@ -72,6 +72,18 @@ public static class TestHost
 		Host.Frame();
 	}
 
+	/// <summary>Runs frames until the condition holds, for at most the given game seconds.</summary>
+	public static bool Until(Func<bool> done, float seconds)
+	{
+		for (float t = 0f; !done(); t += Host.DeltaTime)
+		{
+			if (t > seconds)
+				return false;
+			Host.Frame();
+		}
+		return true;
+	}
+
 	/// <summary>Runs frames until the condition holds or the real time is up (web replies take real time).</summary>
 	public static bool RunUntil(Func<bool> done, float seconds)
 	{

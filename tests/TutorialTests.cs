@@ -33,11 +33,7 @@ public class TutorialTests : IDisposable
 	/// <summary>Runs frames until the condition holds, failing after the given game seconds.</summary>
 	internal static void Until(Func<bool> done, float seconds, string what)
 	{
-		for (int f = 0; !done(); f++)
-		{
-			Assert.True(f < seconds / Host.DeltaTime, "timed out: " + what);
-			Host.Frame();
-		}
+		Assert.True(TestHost.Until(done, seconds), "timed out: " + what);
 	}
 
 	/// <summary>Holds the move keys toward a point (W/S along z, A/D along x); none when there.</summary>
