@@ -5,13 +5,14 @@ using Special = FireEffect.SpecialAttackDescriptor;
 using Standard = FireEffect.StandardAttackDescriptor;
 
 /// <summary>
-/// The hero prefabs under Prefabs/Heroes (the five default heroes of GameController) and the tracers
-/// they fire. Each hero is a Body with pivots, an attack origin and plain attack values; together
-/// their specials cover the special types (SHIELD_CAPTAIN takes the same path as SHIELD_LIMELIGHT).
+/// The hero prefabs under Prefabs/Heroes (the five default heroes of GameController, then one hero for
+/// each special and lasting effect they leave out) and the tracers they fire. Each hero is a Body with
+/// pivots, an attack origin and plain attack values; together their specials cover the special types
+/// and the lasting effects.
 /// </summary>
 public static class HeroPrefabs
 {
-	public static readonly string[] Ids = { "americaneagle", "hoopla", "superdad", "limelight", "icecube" };
+	public static readonly string[] Ids = { "americaneagle", "hoopla", "superdad", "limelight", "icecube", "captain", "beeman", "phoenix", "candyman", "heft", "cloudburst" };
 
 	public static void Register()
 	{
@@ -30,6 +31,18 @@ public static class HeroPrefabs
 			new Special { specialType = FireEffect.SpecialType.SHIELD_LIMELIGHT, tracers = new BulletTracer[0], duration = 3f, cooldown = 10f });
 		Hero(4, "Ice Cube", "Freezing wave", Color.cyan, Shot(bullet, 0.7f, 1, 2f),
 			new Special { specialType = FireEffect.SpecialType.AREA_WAVE, lastingEffectType = FireEffect.LastingEffectType.ICECUBE, tracers = new BulletTracer[0], damage = 0.3f, range = 6f, cooldown = 9f });
+		Hero(5, "Captain", "Star shield", Color.blue, Shot(bullet, 0.5f, 1, 4f),
+			new Special { specialType = FireEffect.SpecialType.SHIELD_CAPTAIN, tracers = new BulletTracer[0], duration = 3f, cooldown = 10f });
+		Hero(6, "Bee Man", "Stinging cobwebs", Color.yellow, Shot(bullet, 0.4f, 1, 6f),
+			new Special { specialType = FireEffect.SpecialType.AREA_PROJECTILES, lastingEffectType = FireEffect.LastingEffectType.BEEMAN, tracers = new[] { homing }, numProjectiles = 8, spreadAngle = 360f, stagger = 0.25f, cooldown = 10f });
+		Hero(7, "Phoenix", "Fire burst", Color.red, Shot(bullet, 0.5f, 1, 6f),
+			new Special { specialType = FireEffect.SpecialType.AREA_WAVE, lastingEffectType = FireEffect.LastingEffectType.PHOENIX, tracers = new BulletTracer[0], damage = 0.2f, range = 6f, cooldown = 9f });
+		Hero(8, "Candy Man", "Sugar blast", new Color(1f, 0.5f, 0.8f), Shot(bullet, 0.5f, 1, 6f),
+			new Special { specialType = FireEffect.SpecialType.AREA_WAVE, lastingEffectType = FireEffect.LastingEffectType.CANDYMAN, tracers = new BulletTracer[0], damage = 0.3f, range = 6f, cooldown = 9f });
+		Hero(9, "Heft", "Ground pound", new Color(0.5f, 0.5f, 0.5f), Shot(bullet, 0.7f, 1, 4f),
+			new Special { specialType = FireEffect.SpecialType.AREA_WAVE, lastingEffectType = FireEffect.LastingEffectType.HEFT, tracers = new BulletTracer[0], damage = 0.4f, range = 4f, cooldown = 10f });
+		Hero(10, "Cloudburst", "Storm cloud", Color.white, Shot(bullet, 0.5f, 1, 6f),
+			new Special { specialType = FireEffect.SpecialType.AREA_WAVE, lastingEffectType = FireEffect.LastingEffectType.CLOUDBURST, tracers = new BulletTracer[0], damage = 0.2f, range = 6f, cooldown = 9f });
 	}
 
 	private static Standard Shot(BulletTracer tracer, float period, int count, float spread)
@@ -43,9 +56,9 @@ public static class HeroPrefabs
 		Transform legs = Part("Legs", go.transform, 0.5f), torso = Part("Torso", go.transform, 1.2f), head = Part("Head", torso, 0.7f);
 		Transform muzzle = Obj("Muzzle", torso).transform;
 		muzzle.localPosition = new Vector3(0f, 0f, 0.6f);
-		// The walking states step on both feet each cycle.
+		// The walking states step on both feet each cycle; the controller knows characters 0 to 7.
 		go.AddComponent<Animator>().clips = new[] { "walk", "walkLeft", "walkRight", "run" }.Select(s => Clip(s, 0.5f, true, 0.1f, "PlayFootStep", 0.35f, "PlayFootStep")).ToArray();
-		Body body = Set(go.AddComponent<Body>(), "id", Ids[index], "standardAttack", standard, "specialAttack", special, "animationCharacterType", index);
+		Body body = Set(go.AddComponent<Body>(), "id", Ids[index], "standardAttack", standard, "specialAttack", special, "animationCharacterType", index % 8);
 		body.characterName = name;
 		body.characterPower = power;
 		body.standardAttackTransform = body.specialAttackTransform = muzzle;

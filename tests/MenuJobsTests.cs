@@ -201,20 +201,16 @@ public class MenuJobsTests : IDisposable
 	public void TheTenthUnlockedHeroEarnsTheFashionAchievement()
 	{
 		Launch();
-		GameObject hero = Resources.Load<GameObject>("Prefabs/Heroes/hoopla");
-		for (int i = 0; i < 5; i++)
+		PlayerPrefs.SetInt("NumCoins", 9 * 500);
+		for (int unlocked = 2; unlocked <= 10; unlocked++)
 		{
-			GameObject copy = UnityEngine.Object.Instantiate(hero, Host.CreatePrefabTemplate("Copies").transform);
-			MenuScene.Set(copy.GetComponent<Body>(), "id", "extra" + i);
-			Host.RegisterPrefab("Prefabs/Heroes/extra" + i, copy);
+			Assert.DoesNotContain(Host.Log, l => l.Contains("FASHION"));
+			MenusManager.Instance().OpenMenu(MenuType.LOOT);
+			Assert.Equal(unlocked, Unlocked());
+			Click("LootContinue");
 		}
-		foreach (string id in HeroPrefabs.Ids.Concat(new[] { "extra0", "extra1", "extra2", "extra3" }))
-			PlayerPrefs.SetInt(id, 1);
-		PlayerPrefs.SetInt("NumCoins", 500);
-		Assert.DoesNotContain(Host.Log, l => l.Contains("FASHION"));
-		MenusManager.Instance().OpenMenu(MenuType.LOOT);
-		Assert.True(BodyPart.IsUnlocked("extra4"));
 		Assert.Contains(Host.Log, l => l.Contains("achievement FASHION"));
+		Assert.Equal(0, PlayerPrefs.GetInt("NumCoins"));
 	}
 
 	[Fact]

@@ -293,7 +293,7 @@ public class SinglePlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job19TheShieldBlocksHitsAndLastingEffectsHurtSlowAndShow()
+	public void Job19TheShieldBlocksHitsAndTheFreezeSlowsAndShows()
 	{
 		Play("limelight");
 		float normal = Walk(KeyCode.W, 1f);
@@ -307,23 +307,79 @@ public class SinglePlayerTests : IDisposable
 		Hit(Me, Bot, 0.5f);
 		Assert.Equal(0.5f, Me.health, 3);
 
-		Hit(Me, Bot, 0f, Effect.BEEMAN);
-		Assert.True(Playing(Me, "BeeEffect"));
-		Host.RunSeconds(2f);
-		Assert.Equal(0.5f - 2f * NetworkedPlayer.dps_beeman, Me.health, 2);
 		Hit(Me, Bot, 0f, Effect.ICECUBE);
 		Assert.True(Walk(KeyCode.S, 1f) < normal * 0.75f);
 		Assert.True(Playing(Me, "IceCubeEffect"));
 		Assert.Equal(Color.cyan, Me.GetBody().GetComponentInChildren<MeshRenderer>().material.color);
 		Host.RunSeconds(6f);
-		Assert.False(Playing(Me, "BeeEffect") || Playing(Me, "IceCubeEffect"));
-		Assert.Equal(0.5f - NetworkedPlayer.lastingDuration_beeman * NetworkedPlayer.dps_beeman, Me.health, 2);
+		Assert.False(Playing(Me, "IceCubeEffect"));
+		Assert.True(Walk(KeyCode.W, 1f) > normal * 0.9f);
+	}
 
-		Hit(Me, Bot, 0f, Effect.CANDYMAN);
-		Hit(Me, Bot, 0f, Effect.CLOUDBURST);
-		Assert.True(Playing(Me, "CandyManEffect") && Part(Me, "CloudBurstEffect").activeSelf);
+	/// <summary>Walks up to the standing bot from the side away from the cover wall, and stops.</summary>
+	static void WalkUpToBot()
+	{
+		Vector3 to = Bot.transform.position + Vector3.back * 2.5f;
+		TutorialTests.Until(() =>
+		{
+			TutorialTests.Steer(to);
+			return (Me.transform.position - to).magnitude < 0.5f;
+		}, 10f, "walk up to the bot");
+		TutorialTests.Steer(Me.transform.position);
+		Host.RunSeconds(0.5f);
+	}
+
+	[Fact]
+	public void Job19HeroSpecialsStingCandyAndCloudTheBotAndTheCaptainsShieldBlocks()
+	{
+		// Bee Man's cobwebs home in one after another: each hit starts the sting's time again.
+		Play("beeman");
+		WalkUpToBot();
+		AIPlayer bot = Bot;
+		List<float> hits = new List<float>();
+		float health = bot.health, struck = 0f;
+		TestHost.Click("SpecialButton");
+		Assert.True(Until(() =>
+		{
+			if (health - bot.health > 0.05f)
+			{
+				hits.Add(Time.time);
+				struck += health - bot.health;
+			}
+			health = bot.health;
+			return hits.Count > 0 && !Playing(bot, "BeeEffect");
+		}, 12f));
+		Assert.InRange(Time.time - hits[hits.Count - 1], NetworkedPlayer.lastingDuration_beeman - 0.1f, NetworkedPlayer.lastingDuration_beeman + 0.1f);
+		Assert.True(Time.time - hits[0] > NetworkedPlayer.lastingDuration_beeman + 0.15f);
+		Assert.Equal(1f - struck - NetworkedPlayer.dps_beeman * (Time.time - hits[0]), bot.health, 0.01);
+		Host.RunSeconds(1f);
+		Assert.Equal(health, bot.health);
+
+		// Candy Man's wave lands half a second late and plays the candy effect on the bot.
+		Play("candyman");
+		WalkUpToBot();
+		TestHost.Click("SpecialButton");
+		Host.RunSeconds(0.4f);
+		Assert.Equal(1f, Bot.health);
+		Assert.True(Until(() => Bot.health < 1f, 0.2f));
+		Assert.Equal(0.7f, Bot.health, 3);
+		Assert.True(Playing(Bot, "CandyManEffect"));
+
+		// Cloudburst's wave shows the cloud over the bot until its time is up.
+		Play("cloudburst");
+		WalkUpToBot();
+		TestHost.Click("SpecialButton");
+		Assert.Equal(0.8f, Bot.health, 3);
+		Assert.True(Part(Bot, "CloudBurstEffect").activeSelf);
 		Host.RunSeconds(2.1f);
-		Assert.False(Part(Me, "CloudBurstEffect").activeSelf);
+		Assert.False(Part(Bot, "CloudBurstEffect").activeSelf);
+
+		// Captain's star shield turns hits away while it lasts.
+		Play("captain");
+		TestHost.Click("SpecialButton");
+		Assert.True(Playing(Me, "CaptainEffect"));
+		Hit(Me, Bot, 0.5f);
+		Assert.Equal(1f, Me.health);
 	}
 
 	[Fact]
