@@ -55,7 +55,7 @@ public static class LevelPrefabs
 		Set(np, "spawnEffect", spawnEffect, "gibsObject", gibs, "aimIndicator", Art("AimIndicator", p), "anim", p.AddComponent<Animation>(),
 			"sphereCollider", Add<SphereCollider>(p, "center", new Vector3(0f, 0.75f, 0f), "radius", 0.75f),
 			"fireEffect", Add<FireEffect>(Obj("FireEffect", p, 0f, 1.2f, 0.6f), "shooter", np),
-			"shieldParticles", Obj("ShieldParticles", p).AddComponent<ParticleSystem>(), "healthParticles", Obj("HealthParticles", p).AddComponent<ParticleSystem>(),
+			"shieldParticles", Obj("ShieldParticles", p).AddComponent<ParticleSystem>(), "healthParticles", Add<HealEffect>(Obj("HealthParticles", p), "speed", 4f).gameObject.AddComponent<ParticleSystem>(),
 			"healthBar", Add<HealthBar>(bar, "healthBar", Art("Health", bar), "networkedPlayer", np, "shieldBar", Art("ShieldBar", shield),
 				"shieldContainer", shield, "baseIndicatorTransform", Obj("Indicators", bar).transform,
 				"spreadIndicator", Indicator(bar, "Spread"), "laserIndicator", Indicator(bar, "Laser"), "needleIndicator", Indicator(bar, "Needle")),

@@ -160,8 +160,8 @@ public class LevelPropsTests : IDisposable
 		Color pulse = Color.Lerp(Color.white, Color.yellow, (Mathf.Sin(4f * (Time.time - Host.DeltaTime)) + 1f) * 0.5f), shown = Find("Spawning").GetComponentInChildren<Text>().color;
 		Assert.Equal(pulse.b, shown.b, 3);
 
-		HealEffect heal = LevelPrefabs.Add<HealEffect>(new GameObject("Heal"), "speed", 2f);
+		Transform heal = Me.transform.Find("HealthParticles");
 		Host.RunSeconds(0.5f);
-		Assert.Equal(Mathf.Sin((Time.time - Host.DeltaTime) * 2f) / 2f, heal.transform.localPosition.y, 4);
+		Assert.Equal(Mathf.Sin((Time.time - Host.DeltaTime) * 4f) / 2f, heal.localPosition.y, 4);
 	}
 }

@@ -140,7 +140,16 @@ public class TutorialTests : IDisposable
 		Assert.True(Shown("SpecialButtonBG"));
 		Host.RunSeconds(2f);
 		Assert.False(Shown("Prompt4"));
-		Click("SpecialButton");
+		// A finger held on the special button, then lifted: the release clicks it.
+		GameObject special = Find("SpecialButton");
+		TutorialButton button = special.GetComponent<TutorialButton>();
+		Host.PointerDown(special);
+		Host.RunSeconds(0.5f);
+		Assert.True(button.isPressed);
+		Assert.Equal(1f, Find("Radial").GetComponent<UnityEngine.UI.Image>().fillAmount);
+		Host.PointerUp(special);
+		Assert.False(button.isPressed);
+		Assert.Equal(0f, Find("Radial").GetComponent<UnityEngine.UI.Image>().fillAmount);
 		Dismiss("Prompt4");
 		Until(() => UnityEngine.Object.FindObjectsOfType<AIPlayer>().Any(a => a.isAlive), 5f, "bot");
 		ShootDown(() => UnityEngine.Object.FindObjectsOfType<AIPlayer>().Where(a => a.isAlive).ToArray(), 60f, "bot fight");

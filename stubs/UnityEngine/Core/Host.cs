@@ -51,6 +51,27 @@ namespace UnityEngine
 		// Sends a message with its argument (OnApplicationPause, true) to every component of the active objects.
 		public static void Send(string message, object arg) { Engine.Send(message, arg); }
 
+		private static GameObject pressed;
+
+		// A finger goes down on a UI object: OnPointerDown to each of its pointer-down handlers.
+		public static void PointerDown(GameObject go)
+		{
+			pressed = go;
+			foreach (EventSystems.IPointerDownHandler handler in go.GetComponents<EventSystems.IPointerDownHandler>())
+				handler.OnPointerDown(new EventSystems.PointerEventData());
+		}
+
+		// The finger is lifted: OnPointerUp to each pointer-up handler, then a click of its button when it is the pressed object.
+		public static void PointerUp(GameObject go)
+		{
+			foreach (EventSystems.IPointerUpHandler handler in go.GetComponents<EventSystems.IPointerUpHandler>())
+				handler.OnPointerUp(new EventSystems.PointerEventData());
+			UI.Button button = go.GetComponent<UI.Button>();
+			if (go == pressed && button != null && button.IsInteractable())
+				button.onClick.Invoke();
+			pressed = null;
+		}
+
 		public static void Reset()
 		{
 			Engine.Reset();
