@@ -14,6 +14,7 @@ public class LevelPropsTests : IDisposable
 {
 	public void Dispose()
 	{
+		LiftFingers();
 		AssertNoExceptions();
 	}
 

@@ -20,7 +20,7 @@ public class SinglePlayerTests : IDisposable
 
 	public void Dispose()
 	{
-		Input.ResetInputAxes();
+		TestHost.LiftFingers();
 		TestHost.AssertNoExceptions();
 	}
 
@@ -316,15 +316,15 @@ public class SinglePlayerTests : IDisposable
 		Assert.True(Walk(KeyCode.W, 1f) > normal * 0.9f);
 	}
 
-	/// <summary>Walks up to the standing bot from the side away from the cover wall, and stops.</summary>
+	/// <summary>Walks up to the standing bot in its corner from the middle, clear of the cover wall, and stops.</summary>
 	static void WalkUpToBot()
 	{
-		Vector3 to = Bot.transform.position + Vector3.back * 2.5f;
+		Vector3 to = Bot.transform.position * (1f - 2.5f / Bot.transform.position.magnitude);
 		TutorialTests.Until(() =>
 		{
 			TutorialTests.Steer(to);
 			return (Me.transform.position - to).magnitude < 0.5f;
-		}, 10f, "walk up to the bot");
+		}, 15f, "walk up to the bot");
 		TutorialTests.Steer(Me.transform.position);
 		Host.RunSeconds(0.5f);
 	}

@@ -98,6 +98,17 @@ public static class TestHost
 		return true;
 	}
 
+	/// <summary>
+	/// Lifts the fingers a test left on the screen and lets go of the keys: the sticks' shared state
+	/// goes back to rest before the next launch.
+	/// </summary>
+	public static void LiftFingers()
+	{
+		Input.SetTouches(Array.ConvertAll(Input.touches, t => new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Ended }));
+		Host.Frame();
+		Input.ResetInputAxes();
+	}
+
 	/// <summary>Engine-caught exceptions fail the test.</summary>
 	public static void AssertNoExceptions()
 	{
