@@ -84,8 +84,10 @@ public class HealthBar : MonoBehaviour
 
 	void Start()
 	{
-		camera = GameCamera.Instance ().gameObject;
 		activePickupIndicators = new List<PickupIndicator> ();
+		if (GameCamera.Instance () != null) {
+			camera = GameCamera.Instance ().gameObject;
+		}
 	}
 
 	// Update is called once per frame

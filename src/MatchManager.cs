@@ -229,12 +229,12 @@ public class MatchManager : Photon.PunBehaviour {
 			return;
 		if (matchState != MatchState.Play && matchState != MatchState.EndPlay)
 		{
-			if (killee != null)
+			if (killee != null && killee != PhotonNetwork.player)
 			{
 				PhotonNetwork.SetMasterClient(killee);
 				photonView.RPC("ReportKill", killee, killer, killee, killType);
 			}
-			else if (killer != null)
+			else if (killer != null && killer != PhotonNetwork.player)
 			{
 				PhotonNetwork.SetMasterClient(killer);
 				photonView.RPC("ReportKill", killer, killer, killee, killType);

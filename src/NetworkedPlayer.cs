@@ -1858,7 +1858,7 @@ public class NetworkedPlayer : Photon.PunBehaviour
     {
         if (Input.GetKeyDown(KeyCode.X))
         {
-            photonView.RPC("DoSpecial", PhotonTargets.All);
+            TrySpecial();
             return;
         }
 

@@ -63,6 +63,9 @@ public class PromoButton : MonoBehaviour
 	IEnumerator FetchInfo()
 	{
 		string destUrl = destinationQueryUrl_and;
+#if UNITY_IOS
+		destUrl = destinationQueryUrl_ios;
+#endif
 		
 		WWW wwwTexture = new WWW(textureQueryUrl);
  		yield return wwwTexture;

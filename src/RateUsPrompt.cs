@@ -16,6 +16,9 @@ public class RateUsPrompt : MonoBehaviour {
 			gameLaunches += PlayerPrefs.GetInt("gameLaunches");
 		PlayerPrefs.SetInt("gameLaunches", gameLaunches);
 		link = appStoreLinkAnd;
+#if UNITY_IOS
+		link = appStoreLinkIos;
+#endif
 		// Shows on launches 3, 6, 9 and so on. Only PressedYes sets DidRateUs, so PressedNo lets
 		// the prompt return.
 		if(gameLaunches > 2 && gameLaunches % 3 == 0 && !PlayerPrefs.HasKey("DidRateUs"))

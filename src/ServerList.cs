@@ -123,6 +123,7 @@ public class ServerList : Photon.PunBehaviour
 		ServerListing[] serverListings = GetComponentsInChildren<ServerListing>();
 		for (int j = 0; j < serverListings.Length; j++)
 		{		
+			serverListings[j].gameObject.SetActive(false);
 			Destroy(serverListings[j].gameObject);
 		}
 

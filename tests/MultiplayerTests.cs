@@ -180,6 +180,11 @@ public class MultiplayerTests : IDisposable
 
 		Launch();
 		OpenServerList(Level.Level3);
+		AddRoom("Gone", Level.Level3);
+		// The room closes while its row is still shown: the refreshed list has none, so a room is made.
+		PhotonServer.RemoveRoom("Gone");
+		Host.Frame();
+		Assert.Equal(new[] { "Gone" }, Rows());
 		Click("QuickMatchButton");
 		RunUntilPlaying();
 		Assert.Equal("level_temple", Application.loadedLevelName);

@@ -138,6 +138,10 @@ public class SinglePlayerTests : IDisposable
 		Kill(Bot, Me);
 		Assert.Equal(1, Score.aiKills);
 		Loses5Hearts();
+		// A kill that reaches the master after the match counts for nothing.
+		int aiKills = Score.aiKills;
+		Match.photonView.RPC("ReportKill", PhotonTargets.MasterClient, PhotonNetwork.player, PhotonNetwork.player, 0);
+		Assert.Equal(aiKills, Score.aiKills);
 		Assert.Equal("Kills:\t1\nMatch Bonus", Text("SPstatsText"));
 		Assert.Equal("11", Text("SPtotalCoinsText"));
 		Assert.False(TestHost.Find("SPRewardVideo").activeSelf);
@@ -276,6 +280,11 @@ public class SinglePlayerTests : IDisposable
 		Assert.True(Until(() => Bot.health < 1f, 2f));
 		Touch(0, TouchPhase.Ended, 0.5f, 0.5f);
 		Assert.True(Until(() => !anim.GetBool("specialActive"), 3f));
+		// The key waits for the special's cooldown as the button does.
+		Input.SetKey(KeyCode.X, true);
+		Host.Frame();
+		Input.SetKey(KeyCode.X, false);
+		Assert.False(anim.GetBool("specialActive"));
 		Input.SetKey(KeyCode.Z, true);
 		Host.Frame();
 		Input.SetKey(KeyCode.Z, false);
