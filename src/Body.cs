@@ -119,6 +119,7 @@ public class Body : BodyPart {
         // The flag is set at once, not when the fade ends, so repeated calls while fading start no
         // second coroutine.
         if(!isBlue) {
+            StopAllCoroutines();
             StartCoroutine(BlueifyOverTime(overTime));
             isBlue = true;
         }
@@ -149,7 +150,9 @@ public class Body : BodyPart {
         }
         // The loop stops with t just under or over 1, so the exact end colour is set here.
         foreach (MeshRenderer r in meshRenderers) {
-            r.material.color = Color.cyan;
+            if (r != null) {
+                r.material.color = Color.cyan;
+            }
         }
     }
 
@@ -163,6 +166,7 @@ public class Body : BodyPart {
     public void UnBlueify(float overTime) {
         // Only undoes a tint applied by Blueify; calling it twice does nothing.
         if(isBlue) {
+            StopAllCoroutines();
             StartCoroutine(UnBlueifyOverTime(overTime));
             isBlue = false;
         }
@@ -190,7 +194,9 @@ public class Body : BodyPart {
             yield return new WaitForEndOfFrame();
         }
         foreach (MeshRenderer r in meshRenderers) {
-            r.material.color = Color.white;
+            if (r != null) {
+                r.material.color = Color.white;
+            }
         }
     }
 

@@ -42,8 +42,8 @@ public class Carousel : MonoBehaviour {
                     curEntry = candidate;
                     candidate.Focus(false);
                     // Normalised scroll position of entry i; with 5 entries index 2 gives 0.5. A
-                    // single entry divides by zero.
-                    float normX = i * 1f / (entries.Count - 1);
+                    // single entry sits at 0.
+                    float normX = entries.Count > 1 ? i * 1f / (entries.Count - 1) : 0f;
                     StartCoroutine(SnapTo(normX));
                     return;
                 }

@@ -110,7 +110,7 @@ public class CarouselEntry : MonoBehaviour
     }
     else
     {
-      lockImage.SetActive(false);
+      lockImage.SetActive(true);
 
       // With IAP ready, the store price appears on the button. Without it, the button is hidden
       // and the network problem text shown.

@@ -54,7 +54,7 @@ public class InputManager : MonoBehaviour {
 
         //clean up
         fireInput = attackStart = moveStart = curMove = curAttack = Vector2.zero;
-
+        moveIndex = attackIndex = -1;
 
     }
 
@@ -82,9 +82,7 @@ public class InputManager : MonoBehaviour {
     // Use this to reset the InputManager to its starting state ( dragged off, inputs zeroed )
     public void Reset()
     {
-        // curAttack is not zeroed here, so a stale value could remain until the next right-side
-        // touch start.
-        fireInput = attackStart = moveStart = curMove = Vector2.zero;
+        fireInput = attackStart = moveStart = curMove = curAttack = Vector2.zero;
         leftThumbImage.enabled = false;
         leftOrigin.enabled = false;
         rightThumbImage.enabled = false;

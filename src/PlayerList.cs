@@ -51,7 +51,10 @@ public class PlayerList : MonoBehaviour
 			}
 
 			if (shouldPurge)
+			{
+				entry.gameObject.SetActive(false);
 				Destroy(entry.gameObject);
+			}
 		}
 
 		foreach (ScoreboardEntry e in scoreboardEntries)

@@ -63,7 +63,7 @@ public class SoundManager : MonoBehaviour
         {
             if (e.gameSound == sound)
             {
-                soundManager.audioSource2D.PlayOneShot(e.soundClip);
+                soundManager.audioSource2D.PlayOneShot(e.soundClip, vol);
                 break;
             }
         }

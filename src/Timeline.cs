@@ -178,7 +178,11 @@ public class Timeline<T>
 
 		// otherwise, put the new time at the beginning or end
 		// of the timeline (whichever it should go)
-		if (te.t < timeline[0].t)
+		if (EqualsTime(te.t, timeline[0].t))
+		{
+			timeline[0] = te;
+		}
+		else if (te.t < timeline[0].t)
 		{
 			timeline.Insert(0, te);
 		}
