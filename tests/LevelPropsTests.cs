@@ -8,7 +8,7 @@ using static TestHost;
 using static TutorialTests;
 
 /// <summary>
-/// Job 21, the props and animated bits of the levels, seen in single-player matches a new user starts.
+/// The props and animated bits of the levels, seen in single-player matches a new user starts.
 /// </summary>
 public class LevelPropsTests : IDisposable
 {
@@ -47,7 +47,6 @@ public class LevelPropsTests : IDisposable
 		return Find(name).transform;
 	}
 
-	// Job 21
 	[Fact]
 	public void OnTheStationTheSnowDoorOpensForThePlayerAndTheCameraFollows()
 	{

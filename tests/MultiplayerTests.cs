@@ -7,7 +7,7 @@ using Xunit;
 using static TestHost;
 
 /// <summary>
-/// Jobs 9 to 14: online connection and lobby, server list, create game, join game, multiplayer
+/// Online connection and lobby, server list, create game, join game, multiplayer
 /// match and invites, played from the first scene against the stand-in server.
 /// </summary>
 public class MultiplayerTests : IDisposable
@@ -94,7 +94,7 @@ public class MultiplayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job9ConnectsAtLaunchAndCountsPlayersOnline()
+	public void ConnectsAtLaunchAndCountsPlayersOnline()
 	{
 		Launch();
 		Assert.True(PhotonNetwork.insideLobby);
@@ -128,7 +128,7 @@ public class MultiplayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job10ServerListShowsTheSelectedLevelsOpenPublicRooms()
+	public void ServerListShowsTheSelectedLevelsOpenPublicRooms()
 	{
 		Launch();
 		AddRoom("Alpha", Level.Level1);
@@ -194,7 +194,7 @@ public class MultiplayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job11CreateGameMakesTheRoomFromThePromptAndLoadsTheLevel()
+	public void CreateGameMakesTheRoomFromThePromptAndLoadsTheLevel()
 	{
 		Launch();
 		OpenServerList(Level.Level2);
@@ -227,7 +227,7 @@ public class MultiplayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job12JoinsAListedRoom()
+	public void JoinsAListedRoom()
 	{
 		Launch();
 		AddRoom("Alpha", Level.Level3, players: 2);
@@ -257,7 +257,7 @@ public class MultiplayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job13MatchAgainstAnotherPlayerIsWonAtTheKillTargetAndPaysCoins()
+	public void MatchAgainstAnotherPlayerIsWonAtTheKillTargetAndPaysCoins()
 	{
 		Launch();
 		int coins = PlayerPrefs.GetInt("NumCoins");
@@ -366,7 +366,7 @@ public class MultiplayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job14AnOpenedInviteLinkJoinsThatRoomAndInvitesShareTheLink()
+	public void AnOpenedInviteLinkJoinsThatRoomAndInvitesShareTheLink()
 	{
 		Launch();
 		AddRoom("Friends", Level.Level3, isPrivate: true);

@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 using static TestHost;
 
 /// <summary>
-/// Jobs 8, 16, 18, 19 and 20: a single-player match against the bots, entered from the first scene
+/// A single-player match against the bots, entered from the first scene
 /// through the single-player level select, and the rules it rests on.
 /// </summary>
 public class SinglePlayerTests : IDisposable
@@ -124,7 +124,7 @@ public class SinglePlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job8SinglePlayerMatchPlaysToItsEndAndAgain()
+	public void SinglePlayerMatchPlaysToItsEndAndAgain()
 	{
 		Play();
 		Assert.Equal("level_city", Application.loadedLevelName);
@@ -212,7 +212,7 @@ public class SinglePlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job16SpawnAndKillCapturesAreSavedAtTheEndAndShared()
+	public void SpawnAndKillCapturesAreSavedAtTheEndAndShared()
 	{
 		Play();
 		Host.RunSeconds(1.1f);
@@ -240,7 +240,7 @@ public class SinglePlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job18TouchesAndKeysMoveAimFireAndSpecial()
+	public void TouchesAndKeysMoveAimFireAndSpecial()
 	{
 		Play("americaneagle");
 		Vector3 from = Me.transform.position;
@@ -302,7 +302,7 @@ public class SinglePlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job19TheShieldBlocksHitsAndTheFreezeSlowsAndShows()
+	public void TheShieldBlocksHitsAndTheFreezeSlowsAndShows()
 	{
 		Play("limelight");
 		float normal = Walk(KeyCode.W, 1f);
@@ -339,7 +339,7 @@ public class SinglePlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job19HeroSpecialsStingCandyAndCloudTheBotAndTheCaptainsShieldBlocks()
+	public void HeroSpecialsStingCandyAndCloudTheBotAndTheCaptainsShieldBlocks()
 	{
 		// Bee Man's cobwebs home in one after another: each hit starts the sting's time again.
 		Play("beeman");
@@ -392,7 +392,7 @@ public class SinglePlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job19AreaSpecialsHitBotsAndTheDrainHeals()
+	public void AreaSpecialsHitBotsAndTheDrainHeals()
 	{
 		foreach (string hero in new[] { "icecube", "superdad" })
 		{
@@ -433,7 +433,7 @@ public class SinglePlayerTests : IDisposable
 	}
 
 	[Fact]
-	public void Job20ACoinPickupAddsACoinAndANewOneSpawns()
+	public void ACoinPickupAddsACoinAndANewOneSpawns()
 	{
 		Play();
 		Pickup coin = Object.FindObjectOfType<Pickup>();

@@ -5,7 +5,7 @@ using Xunit;
 using static TestHost;
 
 /// <summary>
-/// Job 15, the tutorial, tried as a new user would: the first scene's tutorial button, prompts
+/// The tutorial, tried as a new user would: the first scene's tutorial button, prompts
 /// dismissed by their buttons, moves by keys, aim and fire by the right stick.
 /// </summary>
 public class TutorialTests : IDisposable
@@ -115,7 +115,6 @@ public class TutorialTests : IDisposable
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<NetworkedPlayer>());
 	}
 
-	// Job 15
 	[Fact]
 	public void NewUserPlaysTheTutorialThroughAndIsNotAskedAgain()
 	{

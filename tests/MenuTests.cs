@@ -7,10 +7,10 @@ using Xunit;
 using static TestHost;
 
 /// <summary>
-/// Jobs 1 to 7 and 17, tried as a new user would from the first scene: launches, taps on the scene's
+/// The menus, settings and stats, tried as a new user would from the first scene: launches, taps on the scene's
 /// own buttons, typed names, scrolls.
 /// </summary>
-public class MenuJobsTests : IDisposable
+public class MenuTests : IDisposable
 {
 	public void Dispose()
 	{
@@ -34,7 +34,6 @@ public class MenuJobsTests : IDisposable
 		return HeroPrefabs.Ids.Count(BodyPart.IsUnlocked);
 	}
 
-	// Job 1
 	[Fact]
 	public void FirstLaunchOwnsADefaultHeroNamesThePlayerAndLogsTheDpsTable()
 	{
@@ -66,7 +65,6 @@ public class MenuJobsTests : IDisposable
 		Assert.True(TutorialManager.hasDoneTutorial);
 	}
 
-	// Job 2
 	[Fact]
 	public void StartMenuOpensAtLaunchAndSoundStateIsKeptAcrossRelaunch()
 	{
@@ -105,7 +103,6 @@ public class MenuJobsTests : IDisposable
 		}
 	}
 
-	// Job 3
 	[Fact]
 	public void OpeningAMenuClosesTheOthersAndRecordsTheLastOne()
 	{
@@ -138,7 +135,6 @@ public class MenuJobsTests : IDisposable
 		Assert.True(Find("MenuStartPanel").activeInHierarchy);
 	}
 
-	// Job 4
 	[Fact]
 	public void CarouselFocusesByScrollEquipsOwnedHeroesAndLeavesLockedOnesToTheStore()
 	{
@@ -180,7 +176,6 @@ public class MenuJobsTests : IDisposable
 		Host.Frame();
 	}
 
-	// Job 5
 	[Fact]
 	public void PrizeButtonSpends500CoinsOnARandomLockedHero()
 	{
@@ -232,7 +227,6 @@ public class MenuJobsTests : IDisposable
 		Host.Frame();
 	}
 
-	// Job 6
 	[Theory]
 	[InlineData("Captain CRAP", "Captain ****")]
 	[InlineData("   ", null)]
@@ -250,7 +244,6 @@ public class MenuJobsTests : IDisposable
 		Assert.Equal(saved, field.text);
 	}
 
-	// Job 7
 	[Fact]
 	public void SettingsSlideOutWithoutSignOutAndBack()
 	{
@@ -290,7 +283,6 @@ public class MenuJobsTests : IDisposable
 		}
 	}
 
-	// Job 17
 	[Fact]
 	public void StatsShowTheTotalsAfterWinsAndKills()
 	{

@@ -3,13 +3,13 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 22: movement timelines, the object pool, the grid helpers.
+/// Movement timelines, the object pool, the grid helpers.
 /// </summary>
-public class Job22Tests
+public class TimelinePoolGridTests
 {
 	private const double MaxTime = 4294967.295;
 
-	public Job22Tests()
+	public TimelinePoolGridTests()
 	{
 		Host.Reset();
 	}
