@@ -411,9 +411,8 @@ public class AIPlayer : NetworkedPlayer {
 			bool done = false;
 			//cast from oldP to nPFinal			
 			UnityEngine.NavMeshHit hit;
-			bool bHit = UnityEngine.NavMesh.Raycast(oldP, nPFinal, out hit, ~0);
 
-			if (bHit)
+			if (UnityEngine.NavMesh.Raycast(oldP, nPFinal, out hit, ~0))
 			{
 				nPFinal = new Vector3(hit.position.x, nPFinal.y, hit.position.z);
 			}

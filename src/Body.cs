@@ -48,18 +48,18 @@ public class Body : BodyPart {
             float totalDamage = 0f;
             float totalTime = 0f;
             float val = 0f;
-            float us = 0f;
-            float dc = 0f;
+            float effectiveProjectiles = 0f;
+            float lastingDuration = 0f;
             float dps = 0f;
 
             switch (b.specialAttack.lastingEffectType) {
                 case FireEffect.LastingEffectType.BEEMAN:
                     dps = NetworkedPlayer.dps_beeman;
-                    dc = NetworkedPlayer.lastingDuration_beeman;
+                    lastingDuration = NetworkedPlayer.lastingDuration_beeman;
                     break;
                 case FireEffect.LastingEffectType.PHOENIX:
                     dps = NetworkedPlayer.dps_phoenix;
-                    dc = NetworkedPlayer.lastingDuration_phoenix;
+                    lastingDuration = NetworkedPlayer.lastingDuration_phoenix;
                     break;
                 default: break;
             }
@@ -68,9 +68,9 @@ public class Body : BodyPart {
                 case FireEffect.SpecialType.STANDARD:
                     // Projectiles per 30 degrees of spread, with a 30 degree default when spread
                     // is zero; 6 projectiles over 60 degrees count as 3.
-                    us = ((b.specialAttack.numProjectiles / (b.specialAttack.spreadAngle != 0f ? b.specialAttack.spreadAngle : 30f)) * 30f);
+                    effectiveProjectiles = ((b.specialAttack.numProjectiles / (b.specialAttack.spreadAngle != 0f ? b.specialAttack.spreadAngle : 30f)) * 30f);
                     while (totalTime < 3600f) {
-                        totalDamage += ((b.specialAttack.duration / b.specialAttack.period) * us * b.specialAttack.tracers[0].damage);
+                        totalDamage += ((b.specialAttack.duration / b.specialAttack.period) * effectiveProjectiles * b.specialAttack.tracers[0].damage);
                         totalTime += b.specialAttack.cooldown;
                     }
                     val = totalDamage / 3600f;
@@ -79,10 +79,10 @@ public class Body : BodyPart {
                 case FireEffect.SpecialType.AREA_PROJECTILES:
                     // No zero-spread guard here, so a zero spreadAngle gives an infinite or NaN
                     // figure.
-                    us = ((b.specialAttack.numProjectiles / b.specialAttack.spreadAngle) * 30f);
+                    effectiveProjectiles = ((b.specialAttack.numProjectiles / b.specialAttack.spreadAngle) * 30f);
                     while (totalTime < 3600f) {
-                        totalDamage += (us * b.specialAttack.tracers[0].damage);
-                        totalDamage += (dps * dc);
+                        totalDamage += (effectiveProjectiles * b.specialAttack.tracers[0].damage);
+                        totalDamage += (dps * lastingDuration);
                         totalTime += b.specialAttack.cooldown;
                     }
                     val = totalDamage / 3600f;
@@ -91,7 +91,7 @@ public class Body : BodyPart {
                 case FireEffect.SpecialType.AREA_WAVE:
                     while (totalTime < 3600f) {
                         totalDamage += b.specialAttack.damage;
-                        totalDamage += (dps * dc);
+                        totalDamage += (dps * lastingDuration);
                         totalTime += b.specialAttack.cooldown;
                     }
                     val = totalDamage / 3600f;

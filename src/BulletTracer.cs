@@ -128,14 +128,14 @@ public class BulletTracer : MonoBehaviour {
             // doesHit lets a tracer show without dealing damage, so damage is sent by one client
             // only.
             if (doesHit) {
-                NetworkedPlayer _p = hit.collider.gameObject.GetComponentInParent<NetworkedPlayer>();
-                if (_p != null && _p != shooter && _p.photonView != null) {
+                NetworkedPlayer victim = hit.collider.gameObject.GetComponentInParent<NetworkedPlayer>();
+                if (victim != null && victim != shooter && victim.photonView != null) {
                     hitPlayer = true;
 
                     if (hit.distance < range) {
                         // Damage goes only to the owner of the hit player's view, with the send
                         // time so that client can weigh lag.
-                        _p.photonView.RPC("HitCheck", _p.photonView.owner, damage,
+                        victim.photonView.RPC("HitCheck", victim.photonView.owner, damage,
                             transform.position, shooter.photonView.viewID, 0d, PhotonNetwork.time, (int)lastingEffect);
                         // Sends at once rather than waiting for the next network tick.
                         PhotonNetwork.SendOutgoingCommands();

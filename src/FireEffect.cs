@@ -302,8 +302,8 @@ public class FireEffect : MonoBehaviour
           {
             // BUNNY sends an immediate zero-damage hit with effect code 8, then the real damage
             // with no lasting effect one second later.
-            p.photonView.RPC("HitCheck", p.photonView.owner, (float)0.0f, 
-                             p.transform.position, shooter.photonView.viewID, (double)0.0f, PhotonNetwork.time, (int)8);
+            p.photonView.RPC("HitCheck", p.photonView.owner, 0.0f, 
+                             p.transform.position, shooter.photonView.viewID, (double)0.0f, PhotonNetwork.time, (int)LastingEffectType.BUNNY);
 
             StartCoroutine(WaitThenHitCheck(p, specialAttackDescriptor.damage, LastingEffectType.NONE, 1.0f));
           }
@@ -318,7 +318,7 @@ public class FireEffect : MonoBehaviour
           }
           else
           {
-            p.photonView.RPC("HitCheck", p.photonView.owner, (float)specialAttackDescriptor.damage, 
+            p.photonView.RPC("HitCheck", p.photonView.owner, specialAttackDescriptor.damage, 
                              p.transform.position, shooter.photonView.viewID, (double)0.0f, PhotonNetwork.time, 
                              (int)specialAttackDescriptor.lastingEffectType);
           }
@@ -358,7 +358,7 @@ public class FireEffect : MonoBehaviour
     // The target may have been destroyed during the wait, so a null check guards the RPC.
     if (p != null)
     {
-      p.photonView.RPC("HitCheck", p.photonView.owner, (float)damage, 
+      p.photonView.RPC("HitCheck", p.photonView.owner, damage, 
                        p.transform.position, shooter.photonView.viewID, (double)0.0f, PhotonNetwork.time, (int)lastingEffectType);
     }
     PhotonNetwork.SendOutgoingCommands();

@@ -45,11 +45,11 @@ public class MatchInfoEntry : MonoBehaviour {
 
         NetworkedPlayer matchedPlayer = null;
         NetworkedPlayer[] players = GameObject.FindObjectsOfType<NetworkedPlayer>();
-        foreach ( NetworkedPlayer dummy in players ) {
+        foreach ( NetworkedPlayer candidate in players ) {
             // AI players are skipped so that only the human owner's avatar is matched.
-            if ( dummy is AIPlayer ) { continue; }
-            if ( dummy.photonView.owner == player ) {
-                matchedPlayer = dummy;
+            if ( candidate is AIPlayer ) { continue; }
+            if ( candidate.photonView.owner == player ) {
+                matchedPlayer = candidate;
                 break;
             }
         }

@@ -150,7 +150,7 @@ public class MatchManager : Photon.PunBehaviour {
 			if (!PhotonNetwork.inRoom || NetworkManagerTorrinex.IsInOfflineMode())
 				yield break;
 
-			int _ping = (int)PhotonNetwork.GetPing();
+			int _ping = PhotonNetwork.GetPing();
 
 			photonView.RPC("ReportPing", PhotonTargets.All, PhotonNetwork.player, _ping);
 
@@ -315,8 +315,7 @@ public class MatchManager : Photon.PunBehaviour {
 
 		if (killer != null)
 		{
-			UIManager _UIManager = UIManager.Instance();
-			_UIManager.photonView.RPC("ReportKill", PhotonTargets.All, killer, killee, killType);
+			UIManager.Instance().photonView.RPC("ReportKill", PhotonTargets.All, killer, killee, killType);
 		}
 
 		if (shouldEndMatch)

@@ -2023,8 +2023,8 @@ public class NetworkedPlayer : Photon.PunBehaviour
 
         transform.position = Vector3.MoveTowards(transform.position, positionTimeline.Get(0.0), Time.deltaTime * runSpeed);
 
-        NavMeshHit hit2;
-        if (NavMesh.SamplePosition(transform.position, out hit2, 3.0f, -1) == false)
+        NavMeshHit navHit;
+        if (NavMesh.SamplePosition(transform.position, out navHit, 3.0f, -1) == false)
         {
             photonView.RPC("Die", PhotonTargets.All, true);
         }

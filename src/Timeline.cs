@@ -293,7 +293,7 @@ public class Timeline<T>
 	{
 		double currTime = isTimeLocked ? lockedTime : PhotonNetwork.time;
 
-		for (int i = (int)(timeline.Count - 1); i >= 0; i--)
+		for (int i = timeline.Count - 1; i >= 0; i--)
 		{
 			// Removes entries after now from the end, stopping at the first one that is not.
 			if (timeline[i].t > currTime)
